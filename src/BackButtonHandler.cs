@@ -1,0 +1,74 @@
+using UnityEngine;
+
+public class BackButtonHandler : MonoBehaviour
+{
+    public AnimatedUIManager uiManager;
+    public AnimatedUIButton button;
+
+    void Awake()
+    {
+        
+    }
+
+    private void OnEnable()
+    {
+        uiManager.OnScreenOpen += ScreenHandler;
+    }
+
+
+    private void OnDisable()
+    {
+        if (uiManager != null)
+        {
+            uiManager.OnScreenOpen -= ScreenHandler;
+        }
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            OnBackClicked();
+        }
+    }
+
+    void OnBackClicked()
+    {
+        if (uiManager == null)
+        {
+            return;
+        }
+
+        if (uiManager.currentScreen.ID == ScreenID.STARTUP)
+        {
+            Application.Quit();
+            return;
+        }
+        else
+        {
+            AnimatedUIManager.ChangeScreen(button.targetScreen);
+        }
+    }
+
+    private void SwitchDestiantion(ScreenID nextScreen)
+    {
+        button.targetScreen = nextScreen;
+    }
+
+    private void ScreenHandler(ScreenID nextScreen)
+    {
+        switch (nextScreen)
+        {
+            case ScreenID.GARAGE:
+                SwitchDestiantion(ScreenID.SELECT_GAME);
+                break;
+            case ScreenID.SELECT_TRACK:
+                SwitchDestiantion(ScreenID.GARAGE);
+                break;
+            case ScreenID.OPTIONS:
+                SwitchDestiantion(ScreenID.SELECT_GAME);
+                break;
+        }
+    }
+}

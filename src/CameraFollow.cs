@@ -1,0 +1,33 @@
+/*
+ * Chases a target from behind and above, pushing further back as the target's rigidbody speeds up,
+ * and always faces it.
+ */
+using UnityEngine;
+ 
+public class CameraFollow : MonoBehaviour {
+ 
+	public Transform target;
+	public float distance;
+	public float height;
+	public Vector3 offset;
+ 
+	public bool followPosition;
+	public Rigidbody targetRigidbody;
+	public float maxDistanceMultipleir = 2;
+	public float cameraSpeed = 1;
+	
+	
+	void LateUpdate () {
+		var d = distance;
+		if (targetRigidbody) {
+			// Speed over 8 scales distance, clamped to 1..maxDistanceMultipleir; e.g. 12 m/s gives
+			// 1.5×.
+			d *= Mathf.Clamp(targetRigidbody.velocity.magnitude / 8f, 1, maxDistanceMultipleir);
+		}
+		if (followPosition) {
+			// The offset is added after the lerp, so it is not smoothed.
+			transform.position = Vector3.Lerp(transform.position, target.transform.position  + Vector3.up * height - target.transform.forward * d, Time.deltaTime * cameraSpeed) + offset;
+		}
+		transform.LookAt(target);
+	}
+}

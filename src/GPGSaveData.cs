@@ -1,0 +1,6 @@
+public class GPGSaveData : BaseDataClass<GPGSaveData>
+{
+    public string playerData;
+    public string garageData;
+    public string trackData;
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Commands a running game can receive: pause, resume or restart.
+/// </summary>
+public enum GameMethod
+{
+    PAUSE,
+    RESUME,
+    RESTART
+}

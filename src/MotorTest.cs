@@ -1,0 +1,13 @@
+/*
+ * Moves the object each frame by speed scaled by frame time.
+ */
+using UnityEngine;
+
+public class MotorTest : MonoBehaviour
+{
+    public float speed = 1;
+    void Update()
+    {
+        transform.Translate(transform.forward * Time.deltaTime * speed);
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+public class PlayerDataUI : MonoBehaviour 
+{
+	public UICoins coins;
+
+	void Awake()
+	{
+	if(coins == null)
+		coins = FindObjectOfType<UICoins>();
+	}
+
+	void OnEnable()
+	{
+
+	}
+
+	void OnDisable()
+	{
+
+	}
+
+	void OnCoinsUpdated(int currentAmmount)
+	{
+
+	}
+
+	void OnEnergyUpdated(int currentAmmount)
+	{
+
+	}
+
+	void OnDataLoaded(PlayerData playerData)
+	{
+
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class RaceFactory
+{
+    public abstract Game CreateGame(Track track);
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+public class ScreenChangeHandlerImage : MonoBehaviour
+	{
+		public Image target;
+
+		[System.Serializable]
+		public class MessageSerializable : SerializableDictionary<ScreenID, Sprite> { }
+		public MessageSerializable screenData = new MessageSerializable();
+
+		private AnimatedUIManager uiManager;
+
+		private void OnEnable()
+		{
+			if(uiManager == null)
+				uiManager = FindObjectOfType<AnimatedUIManager>();
+			uiManager.OnScreenOpen += ScreenSwitchHandler;
+		}
+
+		private void OnDisable()
+		{
+			if (uiManager != null)
+				uiManager.OnScreenOpen -= ScreenSwitchHandler;
+		}
+
+		protected void ScreenSwitchHandler(ScreenID ID)
+		{
+			if(screenData.ContainsKey(ID))
+			{
+				target.sprite = screenData[ID];
+			}
+		}
+	}
