@@ -103,7 +103,7 @@ public class AnimatedUIManager : MonoBehaviour
 		{
 			currentActiveElements[i].Interaction(false);
 
-			if(currentActiveElements[i].animDelay == AnimationDelay.WAIT)
+			if(currentActiveElements[i].animDelay == AnimationDelay.ON_COMPLETION)
 				yield return new WaitForSeconds(currentActiveElements[i].AnimateElement(false));
 			else
 				currentActiveElements[i].AnimateElement(false);
@@ -132,7 +132,7 @@ public class AnimatedUIManager : MonoBehaviour
 		//Open new screen
 		for (int i = 0; i < nextActiveElements.Count; i++)
 		{
-			if(nextActiveElements[i].animDelay == AnimationDelay.WAIT)
+			if(nextActiveElements[i].animDelay == AnimationDelay.ON_COMPLETION)
 				yield return new WaitForSeconds(nextActiveElements[i].AnimateElement(true));
 			else
 				nextActiveElements[i].AnimateElement(true);

@@ -40,7 +40,7 @@ public class BackButtonHandler : MonoBehaviour
             return;
         }
 
-        if (uiManager.currentScreen.ID == ScreenID.STARTUP)
+        if (uiManager.currentScreen.ID == ScreenID.MAIN_MENU)
         {
             Application.Quit();
             return;

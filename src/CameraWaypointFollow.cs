@@ -15,7 +15,7 @@ public class CameraWaypointFollow : MonoBehaviour {
 	public Vector3[] positions;
 	public float[] distances;
 	float totalDistance;
-	public MotorController vc;
+	public MotorController_2 vc;
 	public bool inverse;
 	public float offset = 0f;
 	public Transform target;
@@ -106,7 +106,7 @@ public class CameraWaypointFollow : MonoBehaviour {
 	IEnumerator FindVehicleController() {
 		// Polls once per frame until a vehicle controller exists.
 		while (vc == null) {
-			vc = FindObjectOfType<MotorController>();
+			vc = FindObjectOfType<MotorController_2>();
 			yield return null;
 		}
 	}

@@ -15,5 +15,6 @@ public interface IGame
     void Pause();
     void Resume();
     void Exit();
+    void Complete();
     Player GetHumanPlayer();
 }

@@ -22,11 +22,13 @@ public class SocialController : MonoBehaviour
 
 	void OnTwitterClick ()
     {
-        
+        string appUrl = "https://play.google.com/store/apps/details?id=com.RalreVex.SlotRace";
+        Application.OpenURL("https://twitter.com/intent/tweet?url=" + System.Uri.EscapeDataString(appUrl));
+        OnTwitterShared();
     }
     void OnTwitterShared()
     {
-       
+        PlayerSavedData.SaveShareData();
     }
     void OnTwitterCancelled()
     {

@@ -1,0 +1,14 @@
+// Stand-in for Unity's Collider and Collision (UnityEngine). Nothing detects collisions here, so no
+// Collision is ever made and OnCollisionEnter is never sent.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled = true;
+    }
+
+    public class Collision
+    {
+        public Rigidbody rigidbody;
+    }
+}
