@@ -220,7 +220,9 @@ namespace DG.Tweening
             {
                 if (position >= at)
                 {
-                    tween.Advance(position - at - tween.clock);
+                    // At the sequence's end every nested tween runs to its own end, so its OnComplete fires.
+                    float dt = position - at - tween.clock;
+                    tween.Advance(position >= duration ? Math.Max(dt, tween.delay + tween.Duration() - tween.clock) : dt);
                 }
             }
         }

@@ -109,7 +109,7 @@ namespace UnityEngine
                 return copy;
             }
             if (value is Delegate || !type.IsSerializable) return type.IsValueType ? value : notSerialized;
-            object result = Activator.CreateInstance(type, true);
+            object result = JsonUtility.Create(type);
             (value as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             CopyFields(value, result, map);
             (result as ISerializationCallbackReceiver)?.OnAfterDeserialize();

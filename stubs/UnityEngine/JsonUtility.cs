@@ -39,6 +39,14 @@ namespace UnityEngine
             return fields;
         }
 
+        // Types with no parameterless constructor are made without one, as Unity does.
+        internal static object Create(Type type)
+        {
+            return type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+        }
+
         static JsonNode Write(object value)
         {
             switch (value)
@@ -85,7 +93,7 @@ namespace UnityEngine
                 for (int i = 0; i < items.Count; i++) array.SetValue(Read(items[i], type.GetElementType()), i);
                 return array;
             }
-            object result = Activator.CreateInstance(type, true);
+            object result = Create(type);
             if (result is IList list && type.IsGenericType)
             {
                 foreach (JsonNode item in node.AsArray()) list.Add(Read(item, type.GetGenericArguments()[0]));

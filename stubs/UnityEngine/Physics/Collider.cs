@@ -1,4 +1,4 @@
-// Stand-in for Unity's Collider and Collision (UnityEngine). Nothing detects collisions here, so no
+// Stand-in for Unity's physics (UnityEngine): Collider and Collision. Nothing detects collisions here, so no
 // Collision is ever made and OnCollisionEnter is never sent.
 namespace UnityEngine
 {

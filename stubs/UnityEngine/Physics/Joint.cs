@@ -1,4 +1,4 @@
-// Stand-in for Unity's Joint and ConfigurableJoint (UnityEngine): a joint holds its body rigidly at the pose
+// Stand-in for Unity's physics (UnityEngine): Joint and ConfigurableJoint. A joint holds its body rigidly at the pose
 // relative to connectedBody that it had when connected, and breaks when that takes more than breakForce.
 // The drive and limit spring settings are kept but do not act.
 namespace UnityEngine

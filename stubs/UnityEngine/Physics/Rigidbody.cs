@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rigidbody (UnityEngine): a point mass moved by Physics.Simulate. MovePosition and
+// Stand-in for Unity's physics (UnityEngine): Rigidbody, a point mass moved by Physics.Simulate. MovePosition and
 // MoveRotation take effect at the step; forces and torques gathered between steps are used once.
 namespace UnityEngine
 {
