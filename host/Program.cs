@@ -1,6 +1,6 @@
 // The host: does Unity's part. It builds the scenes (Scenes), loads the menu, runs the frames and
 // passes the player's touches on, one line of standard input each: a button's object name, hold,
-// release, back, wait N (seconds of game time) or screen. On Application.Quit or at the end of input
+// release, back, wait N (seconds of game time), screen, or a slider's name and a value. On Application.Quit or at the end of input
 // it saves PlayerPrefs (to playerprefs.json in the working folder, or the path given as argument).
 using System;
 using System.Globalization;
@@ -52,7 +52,8 @@ public static class Program
                 PrintScreen();
                 break;
             default:
-                Touch(words[0]);
+                if (words.Length > 1) Slide(words[0], float.Parse(words[1], CultureInfo.InvariantCulture));
+                else Touch(words[0]);
                 break;
         }
     }
@@ -66,10 +67,26 @@ public static class Program
             Console.WriteLine(button == null ? "no button " + name : "could not touch " + name);
             return false;
         }
-        button.onClick.Invoke();
+        try
+        {
+            button.onClick.Invoke();
+        }
+        catch (Exception e)
+        {
+            Debug.LogError(e.GetType().Name + " in a click on " + name + ": " + e.Message + "\n" + e.StackTrace);
+        }
         Engine.RunFrame();
         Console.WriteLine("touched " + name);
         return true;
+    }
+
+    /// <summary>Drags the slider on the object of that name to a value, when it is showing.</summary>
+    public static void Slide(string name, float value)
+    {
+        Slider slider = UnityEngine.Object.FindObjectsOfType<Slider>().FirstOrDefault(s => s.name == name);
+        if (slider != null) slider.value = value;
+        Engine.RunFrame();
+        Console.WriteLine(slider == null ? "no slider " + name : "slid " + name + " to " + slider.value.ToString(CultureInfo.InvariantCulture));
     }
 
     public static string ScreenName()

@@ -76,7 +76,7 @@ public static class Scenes
             track.trackName = i == 0 ? "Kidney" : "Long Kidney";
             track.locked = i > 0;
             track.unlockValue = 2 * i;
-            track.trackTimes = new[] { 30f + 6 * i, 22f + 5 * i, 16f + 4 * i };
+            track.trackTimes = new[] { 20f + 3 * i, 15f + 2 * i, 12.5f + 1.5f * i };
             track.chaseLapLimit = new[] { 3, 2, 1 };
             tracks.tracksList.Add(track);
         }
@@ -98,7 +98,7 @@ public static class Scenes
         controller.playerCars = cars;
         controller.trackContainer = tracks;
         controller.gamesContainer = modes;
-        controller.defaultConfigurableJointData = new ConfigurableJoinData { breakForce = 75 };
+        controller.defaultConfigurableJointData = new ConfigurableJoinData { breakForce = float.PositiveInfinity };
         foreach (FieldInfo field in typeof(AppController).GetFields().Where(f => f.FieldType == typeof(AudioClip)))
         {
             field.SetValue(controller, Clip(field.Name, 0.5f));
@@ -112,20 +112,20 @@ public static class Scenes
         RateUsPopup rate = Hidden(Add<RateUsPopup>("RateUs", app.transform), out CanvasGroup rateGroup);
         rate.myCG = rateGroup;
         rate.firstBox = Box("RateBox", rate.transform);
-        rate.neverAskButton = Press("RateNever", rate.firstBox).GetComponent<Button>();
-        rate.rateButton = Press("RateNow", rate.firstBox).GetComponent<Button>();
-        rate.laterButton = Press("RateLater", rate.firstBox).GetComponent<Button>();
+        rate.neverAskButton = Press("RateNever", rate.firstBox);
+        rate.rateButton = Press("RateNow", rate.firstBox);
+        rate.laterButton = Press("RateLater", rate.firstBox);
         rate.secondBox = Box("RateThanks", rate.transform);
-        rate.continueButton = Press("RateContinue", rate.secondBox).GetComponent<Button>();
+        rate.continueButton = Press("RateContinue", rate.secondBox);
 
         SocialPopupManager social = controller.popup = Hidden(Add<SocialPopupManager>("SocialPopup", app.transform), out CanvasGroup socialGroup);
         social.cg = socialGroup;
         social.box = Box("SocialBox", social.transform);
-        social.noButton = Press("SocialNo", social.box).GetComponent<Button>();
-        social.rateButton = Press("SocialRate", social.box).GetComponent<Button>();
-        social.laterButton = Press("SocialLater", social.box).GetComponent<Button>();
+        social.noButton = Press("SocialNo", social.box);
+        social.rateButton = Press("SocialRate", social.box);
+        social.laterButton = Press("SocialLater", social.box);
         social.box2 = Box("SocialThanks", social.transform);
-        social.continueButton = Press("SocialContinue", social.box2).GetComponent<Button>();
+        social.continueButton = Press("SocialContinue", social.box2);
 
         Curtain();
         Blackout blackout = Add<Blackout>("Blackout", null);
@@ -135,7 +135,7 @@ public static class Scenes
         cubes.Cube1 = Make("Cube1", cubes.transform, typeof(MeshRenderer));
         cubes.Cube2 = Make("Cube2", cubes.transform, typeof(MeshRenderer));
 
-        GameObject canvas = Make("Canvas", null, typeof(RectTransform), typeof(CanvasGroup), typeof(AnimatedUIManager), typeof(BackButtonHandler), typeof(ScreenChangeStringHandler));
+        GameObject canvas = Make("Canvas", null, typeof(RectTransform), typeof(CanvasGroup), typeof(AnimatedUIManager), typeof(BackButtonHandler), typeof(ScreenChangeStringHandler), typeof(ScreenChangeHandlerImage));
         Transform c = canvas.transform;
         AnimatedUIManager ui = canvas.GetComponent<AnimatedUIManager>();
         ui.defaultScreen = ScreenID.MAIN_MENU;
@@ -143,9 +143,12 @@ public static class Scenes
         ScreenChangeStringHandler title = canvas.GetComponent<ScreenChangeStringHandler>();
         title.textArea = Label("Title", c);
         string[] titles = { "Choose a mode", "Choose a track", "Main menu", "Garage", "Options" };
+        ScreenChangeHandlerImage titleImage = canvas.GetComponent<ScreenChangeHandlerImage>();
+        titleImage.target = Add<Image>("TitleImage", c);
         for (int i = 0; i < titles.Length; i++)
         {
             title.screenMessages[(ScreenID)i] = titles[i];
+            titleImage.screenData[(ScreenID)i] = Art(titles[i]);
         }
         UIName playerName = Make("PlayerName", c, typeof(RectTransform), typeof(TextMeshProUGUI), typeof(UIName)).GetComponent<UIName>();
         playerName.targetText = playerName.GetComponent<TextMeshProUGUI>();
@@ -165,8 +168,8 @@ public static class Scenes
 
         AnimatedElement main = Element("MainElement", c, out panel);
         Link("Play", panel, ScreenID.SELECT_GAME);
-        GameObject twitter = Press("Twitter", panel, typeof(SocialController));
-        twitter.GetComponent<SocialController>().twitter = twitter.GetComponent<Button>();
+        Button twitter = Press("Twitter", panel, typeof(SocialController));
+        twitter.GetComponent<SocialController>().twitter = twitter;
 
         AnimatedElement modeElement = Element("ModeElement", c, out panel);
         foreach (GameType type in Enum.GetValues(typeof(GameType)))
@@ -178,9 +181,10 @@ public static class Scenes
 
         AnimatedElement garageElement = Element("GarageElement", c, out panel);
         PlayerGarage garage = Make("Garage", null, typeof(PlayerGarage)).GetComponent<PlayerGarage>();
-        garage.nextButton = Press("NextCar", panel).GetComponent<Button>();
-        garage.previousButton = Press("PreviousCar", panel).GetComponent<Button>();
-        garage.selectButton = Press("SelectCar", panel).GetComponent<Button>();
+        garage.rotationSpeed = 720;
+        garage.nextButton = Press("NextCar", panel);
+        garage.previousButton = Press("PreviousCar", panel);
+        garage.selectButton = Press("SelectCar", panel);
         foreach (CarUpgrades stat in Enum.GetValues(typeof(CarUpgrades)))
         {
             PlayerGarageCarStat bar = Make(stat + "Bar", panel, typeof(RectTransform), typeof(PlayerGarageSlider), typeof(PlayerGarageCarStat)).GetComponent<PlayerGarageCarStat>();
@@ -191,9 +195,9 @@ public static class Scenes
 
         AnimatedElement trackElement = Element("TrackElement", c, out panel, typeof(PlayerTrackSelect), typeof(PlayerTrackInfo));
         PlayerTrackSelect select = trackElement.GetComponent<PlayerTrackSelect>();
-        select.nextButton = Press("NextTrack", panel).GetComponent<Button>();
-        select.previousButton = Press("PreviousTrack", panel).GetComponent<Button>();
-        select.selectButton = Press("SelectTrack", panel).GetComponent<Button>();
+        select.nextButton = Press("NextTrack", panel);
+        select.previousButton = Press("PreviousTrack", panel);
+        select.selectButton = Press("SelectTrack", panel);
         Transform thumbnails = Make("Thumbnails", c, typeof(RectTransform)).transform;
         for (int i = 0; i < tracks.tracksList.Count; i++)
         {
@@ -235,7 +239,7 @@ public static class Scenes
         countdown.countdownImages.AddRange(new[] { Art("3"), Art("2"), Art("1"), Art("Go") });
 
         AnimatedElement game = Element("GameElement", t, out Transform panel, typeof(AnimatedRaceInfoController));
-        countdown.pauseButton = Link("Pause", panel, ScreenID.PAUSE, typeof(AnimatedUIButtonGameMethod)).GetComponent<Button>();
+        countdown.pauseButton = Link("Pause", panel, ScreenID.PAUSE, typeof(AnimatedUIButtonGameMethod));
         Press("Finish", panel, typeof(AnimatedUIButtonFinishEndless));
         AnimatedRaceInfoController info = game.GetComponent<AnimatedRaceInfoController>();
         info.gameModeInfo = Label("ModeInfo", panel);
@@ -271,17 +275,17 @@ public static class Scenes
         results.starsObject = results.starsController.gameObject;
         results.motivationalText = Label("Motivation", panel);
         gui.resultText = Label("ResultText", panel);
-        results.resultsButtons.Add(Press("ResultsMenu", panel, typeof(AnimatedUIButtonSceneChange)).GetComponent<Button>());
-        GameObject restart = Press("ResultsRestart", panel, typeof(AnimatedUIButtonGameMethod));
+        results.resultsButtons.Add(Press("ResultsMenu", panel, typeof(AnimatedUIButtonSceneChange)));
+        Button restart = Press("ResultsRestart", panel, typeof(AnimatedUIButtonGameMethod));
         restart.GetComponent<AnimatedUIButtonGameMethod>().method = GameMethod.RESTART;
-        results.resultsButtons.Add(restart.GetComponent<Button>());
+        results.resultsButtons.Add(restart);
 
         UnlockedPopupController unlock = Add<UnlockedPopupController>("UnlockPopup", t);
         unlock.background = Make("UnlockBackground", unlock.transform, typeof(RectTransform)).transform;
         unlock.unlockInfo = Label("UnlockInfo", unlock.background);
         unlock.nameText = Label("UnlockName", unlock.background);
         unlock.unlockImage = Add<Image>("UnlockImage", unlock.background);
-        unlock.closeButton = Press("CloseUnlock", unlock.transform).GetComponent<Button>();
+        unlock.closeButton = Press("CloseUnlock", unlock.transform);
 
         AddScreen(t, ScreenID.GAME, game);
         AddScreen(t, ScreenID.PAUSE, pause);
@@ -350,7 +354,7 @@ public static class Scenes
         {
             Segment segment = Make("Segment" + i, road.transform, typeof(Segment)).GetComponent<Segment>();
             segment.flag = pieces[i].flag;
-            int count = Mathf.Max(1, Mathf.RoundToInt(pieces[i].length / step));
+            int count = Math.Max(1, (int)Math.Round(pieces[i].length / step));
             for (int lane = 0; lane < 2; lane++)
             {
                 Transform slot = Make("Slot" + lane, segment.transform, typeof(SlotSegment)).transform;
@@ -403,14 +407,14 @@ public static class Scenes
         screen.animatedElements.AddRange(elements);
     }
 
-    static GameObject Press(string name, Transform parent, params Type[] scripts)
+    static Button Press(string name, Transform parent, params Type[] scripts)
     {
-        return Make(name, parent, new[] { typeof(RectTransform), typeof(Button) }.Concat(scripts).ToArray());
+        return Make(name, parent, new[] { typeof(RectTransform), typeof(Button) }.Concat(scripts).ToArray()).GetComponent<Button>();
     }
 
-    static GameObject Link(string name, Transform parent, ScreenID target, params Type[] scripts)
+    static Button Link(string name, Transform parent, ScreenID target, params Type[] scripts)
     {
-        GameObject button = Press(name, parent, scripts.Append(typeof(AnimatedUIButton)).ToArray());
+        Button button = Press(name, parent, scripts.Append(typeof(AnimatedUIButton)).ToArray());
         button.GetComponent<AnimatedUIButton>().targetScreen = target;
         return button;
     }

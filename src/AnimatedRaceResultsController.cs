@@ -451,7 +451,8 @@ public class AnimatedRaceResultsController : MonoBehaviour
             }
         }
 
-        yield return null;
+        while (unlockablePaused)
+            yield return null;
         SetButtonsInteractable(true);
     }
 

@@ -1,0 +1,79 @@
+// Test fixture: a fresh engine and save file, the host's menu and race scenes, laps raised as a motor raises
+// them, and a two-lane track built in code through PolylineBuilder.
+using System.IO;
+using UnityEngine;
+
+public static class TestWorld
+{
+    public static readonly string prefsPath = Path.Combine(Path.GetTempPath(), "slot-racing-tests-prefs.json");
+
+    /// <summary>A fresh engine and an empty save; with menu, the host's menu scene is loaded and has read the save.</summary>
+    public static void Reset(bool menu = true)
+    {
+        Engine.Reset();
+        File.Delete(prefsPath);
+        PlayerPrefs.filePath = prefsPath;
+        AnimatedRaceResultsController.unlockablePaused = false;
+        if (!menu) return;
+        Scenes.Register();
+        Engine.LoadScene(0);
+        Engine.RunFor(0.3f);
+    }
+
+    /// <summary>Loads the track's race scene in that mode and runs it until the countdown has started the race.</summary>
+    public static AnimatedGUIController Race(GameType type, int track = 0)
+    {
+        AppController.SetGameMode(type);
+        AppController.currentTrackData = AppController.Instance.trackContainer.tracksList[track];
+        AppController.currentTrackID = track;
+        Engine.LoadScene(track + 1);
+        AnimatedGUIController gui = Object.FindObjectOfType<AnimatedGUIController>();
+        for (int i = 0; i < 1200 && gui.raceInfo.currentLapValue.text != "1"; i++) Engine.RunFrame();
+        return gui;
+    }
+
+    /// <summary>The player's car crosses the line, as its motor reports it.</summary>
+    public static void Lap(Player player)
+    {
+        player.car.motor.LapChanged();
+    }
+
+    /// <summary>
+    /// Two lanes 1 apart through pieces of (flag, length, degrees turned right), four waypoints a piece in each lane,
+    /// each facing along it; PolylineBuilder joins each lane's end to the other lane's start.
+    /// </summary>
+    public static Track Track(params (RouteFlag flag, float length, float turn)[] pieces)
+    {
+        PolylineBuilder road = new GameObject("Road").AddComponent<PolylineBuilder>();
+        Vector3 centre = Vector3.zero;
+        float yaw = 0;
+        foreach (var piece in pieces)
+        {
+            Segment segment = new GameObject("Segment").AddComponent<Segment>();
+            segment.transform.SetParent(road.transform);
+            segment.flag = piece.flag;
+            Transform[] slots = { new GameObject("Slot0").transform, new GameObject("Slot1").transform };
+            for (int k = 0; k <= 4; k++)
+            {
+                for (int lane = 0; lane < 2; lane++)
+                {
+                    if (k == 0)
+                    {
+                        slots[lane].gameObject.AddComponent<SlotSegment>();
+                        slots[lane].SetParent(segment.transform);
+                    }
+                    Transform waypoint = new GameObject("Waypoint").transform;
+                    waypoint.SetParent(slots[lane]);
+                    waypoint.position = centre + Quaternion.Euler(0, yaw + 90, 0) * Vector3.forward * (lane - 0.5f);
+                    waypoint.rotation = Quaternion.Euler(0, yaw, 0);
+                }
+                if (k == 4) break;
+                centre += Quaternion.Euler(0, yaw + piece.turn / 8, 0) * Vector3.forward * (piece.length / 4);
+                yaw += piece.turn / 4;
+            }
+        }
+        road.GetSegments();
+        road.CreatePolylines();
+        return Object.FindObjectOfType<Track>();
+    }
+}
