@@ -106,6 +106,7 @@ public class AnimatedGUIController : MonoBehaviour
     {
         game.OnRaceStart();
         raceInfo.StartRace();
+        inGame = true;
     }
 
     void LapCompleted(int lapCount)

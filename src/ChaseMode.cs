@@ -72,6 +72,7 @@ public class ChaseMode : Game
 
         if(currentEnemyLap >= lapLimit)
         {
+            EventManager.TriggerEvent(AppController.PlayerLoseEvent);
             Complete();
 
         }

@@ -120,7 +120,7 @@ public class PopupController : MonoBehaviour
     {
         rateCounter++;
 
-        if (rateCounter >= rateLimit)
+        if (rateCounter >= rateLimit && !PlayerSavedData.GetGameRated())
         {
             OnCompleteAction = OnCompletion;
 

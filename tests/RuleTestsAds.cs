@@ -32,7 +32,7 @@ public class RuleTestsAds
         Assert.Equal(10, done);
     }
 
-    [Fact(Skip = "Fault for the lead: PopupController.IncreaseRateUs ignores the rated flag, so 'never' does not stop the prompt")]
+    [Fact]
     public void RatePromptStopsAfterNever()
     {
         TestWorld.Reset();

@@ -73,7 +73,7 @@ public class RuleTestsModes
         Lap(human);
         Assert.Equal(new[] { "lap1", "lap2", "lap3" }, log);
         Lap(ai);
-        Assert.Equal(new[] { "lap1", "lap2", "lap3", "complete" }, log);
+        Assert.Equal(new[] { "lap1", "lap2", "lap3", "lose", "complete" }, log);
 
         Again(game);
         Lap(ai);

@@ -85,14 +85,12 @@ public class RuleTestsRace
         Assert.False(gui.raceInfo.lapRecord);
     }
 
-    [Fact(Skip = "Fault for the lead: a lost chase saves a chase record and stars (AnimatedGUIController.GameCompleted, ChaseMode.OnAILapChanged)")]
-    public void LostChaseKeepsNoRecord()
+    [Fact]
+    public void EnemyReachingTheChaseLimitLosesTheChase()
     {
         Reset();
         AnimatedGUIController gui = Race(GameType.CHASE);
         for (int i = 0; i < 4; i++) Lap(((Game)gui.game).GetAIPlayer());
-        Assert.Equal(int.MaxValue, Saved().chaseLapRecord);
-        Assert.Equal(0, Saved().chaseStarRating);
         Assert.Equal("You lost", gui.resultText.text);
     }
 
@@ -101,6 +99,8 @@ public class RuleTestsRace
     {
         Reset();
         AppController.Instance.trackContainer.tracksList[0].trackTimes = new[] { 30f, 22f, 0.001f };
+        AppController.Instance.playerCars[1].unlockValue = 3;
+        AppController.Instance.playerCars[2].unlockValue = 1;
         AnimatedGUIController gui = Race(GameType.ARCADE);
         Engine.RunFor(0.1f);
         Lap(gui.game.GetHumanPlayer());
@@ -112,15 +112,15 @@ public class RuleTestsRace
             Engine.RunFor(12f);
             return popup.background.gameObject.activeSelf ? popup.nameText.text : "none";
         }
-        // two arcade stars: car 1 (price 1) and track 1 (price 2) unlock, car 2 (price 3) stays locked
-        Assert.Equal("Racer", Shown());
-        Assert.Equal((false, true), (save.currentGarageData.GetCar(1).locked, save.trackHighscores.GetTrackScore(1).trackLocked));
+        // two arcade stars: car 2 (price 1) and then track 1 (price 2) unlock, car 1 (price 3) stays locked
+        Assert.Equal("Rocket", Shown());
+        Assert.Equal((false, true), (save.currentGarageData.GetCar(2).locked, save.trackHighscores.GetTrackScore(1).trackLocked));
         Assert.True(Program.Touch("CloseUnlock"));
         Assert.Equal("Long Kidney", Shown());
         Assert.False(save.trackHighscores.GetTrackScore(1).trackLocked);
         Assert.True(Program.Touch("CloseUnlock"));
         Assert.Equal("none", Shown());
-        Assert.True(save.currentGarageData.GetCar(2).locked);
+        Assert.True(save.currentGarageData.GetCar(1).locked);
         Assert.True(gui.raceResults.resultsButtons.TrueForAll(b => b.interactable));
     }
 

@@ -5,12 +5,12 @@ using Xunit;
 
 public class RuleTestsTrack
 {
-    // A straight of 10, a half circle to the right, a straight of 10 and a half circle back.
+    // A straight of 15, a half circle to the right, a straight of 15 and a half circle back.
     static Track Stadium()
     {
         TestWorld.Reset(false);
         float arc = 4 * Mathf.PI;
-        return TestWorld.Track((RouteFlag.Straight, 10, 0), (RouteFlag.CurveRight, arc, 180), (RouteFlag.Straight, 10, 0), (RouteFlag.CurveRight, arc, 180));
+        return TestWorld.Track((RouteFlag.Straight, 15, 0), (RouteFlag.CurveRight, arc, 180), (RouteFlag.Straight, 15, 0), (RouteFlag.CurveRight, arc, 180));
     }
 
     static MotorController_2 Motor(Polyline lane, float velocity, float maxVelocity = 40)
@@ -30,8 +30,8 @@ public class RuleTestsTrack
     public void AiBrakesOnlyWhenItCouldNotSlowToTheCurvesSpeedInTime()
     {
         Track track = Stadium();
-        // the curve starts 10 ahead; its limit is about 14.6, so braking at 12 a second it must start from about 21.3
-        float[] speeds = { 0, 17, 23 };
+        // the curve 15 ahead allows about 14.6; braking at 12 a second, 17 stops short of it and 26 cannot slow in time
+        float[] speeds = { 0, 17, 26 };
         MotorController_2[] motors = System.Array.ConvertAll(speeds, v => Motor(track[0], v));
         foreach (MotorController_2 motor in motors) motor.gameObject.AddComponent<AiInput>().motor = motor;
         Engine.RunFrame();
@@ -45,11 +45,11 @@ public class RuleTestsTrack
         Polyline lane = track[0];
         PolylineSegmentPosition position = new PolylineSegmentPosition(lane.firstSegment);
         lane.UpdateSegmentPosition(position, 6f);
-        lane.UpdateSegmentPosition(position, 5f);
+        lane.UpdateSegmentPosition(position, 10f);
         Assert.Equal((4, RouteFlag.CurveRight), (position.segment.index, position.flag));
-        Assert.Equal(11f, position.distance, 0.001f);
-        Assert.Equal(lane.totalLength - 11f, lane.DistanceToEndOfPolyline(position), 0.001f);
-        Assert.Equal(lane.GetPosition(11f), (Vector3)position);
+        Assert.Equal(16f, position.distance, 0.001f);
+        Assert.Equal(lane.totalLength - 16f, lane.DistanceToEndOfPolyline(position), 0.001f);
+        Assert.Equal(lane.GetPosition(16f), (Vector3)position);
         Assert.Equal(track[1].firstSegment.startPosition, lane.polylineSegments[lane.polylineSegments.Length - 1].endPosition);
 
         MotorController_2 motor = Motor(lane, 20, 20);

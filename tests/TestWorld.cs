@@ -1,7 +1,9 @@
-// Test fixture: a fresh engine and save file, the host's menu and race scenes, laps raised as a motor raises
-// them, and a two-lane track built in code through PolylineBuilder.
+// Test fixture: a fresh engine and save file, the host's menu and race scenes and input lines, objects found by
+// name, laps raised as a motor raises them, and a two-lane track built in code through PolylineBuilder.
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using Xunit;
 
 public static class TestWorld
 {
@@ -30,6 +32,33 @@ public static class TestWorld
         AnimatedGUIController gui = Object.FindObjectOfType<AnimatedGUIController>();
         for (int i = 0; i < 1200 && gui.raceInfo.currentLapValue.text != "1"; i++) Engine.RunFrame();
         return gui;
+    }
+
+    /// <summary>Runs the host's input lines; each touch must land.</summary>
+    public static void Play(params string[] lines)
+    {
+        foreach (string line in lines)
+        {
+            if (line.Contains(' ') || line is "hold" or "release" or "back") Program.Run(line);
+            else Assert.True(Program.Touch(line), "could not touch " + line);
+        }
+    }
+
+    /// <summary>The host's way from the main menu to the track screen in that mode, with the saved car.</summary>
+    public static void ToTracks(string mode)
+    {
+        Play("wait 1", "Play", "wait 2", mode, "wait 3", "SelectCar", "wait 3");
+    }
+
+    /// <summary>The object of that name, a showing one first.</summary>
+    public static T Find<T>(string name) where T : Component
+    {
+        return Resources.FindObjectsOfTypeAll<T>().Where(c => c.name == name).OrderBy(c => !c.gameObject.activeInHierarchy).First();
+    }
+
+    public static string Text(string name)
+    {
+        return Find<TMPro.TextMeshProUGUI>(name).text;
     }
 
     /// <summary>The player's car crosses the line, as its motor reports it.</summary>
