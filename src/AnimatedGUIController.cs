@@ -191,6 +191,7 @@ public class AnimatedGUIController : MonoBehaviour
         {
             game.Resume();
             raceInfo.Resume();
+            inGame = true;
         });
     }
 
@@ -215,7 +216,7 @@ public class AnimatedGUIController : MonoBehaviour
         curtain.HideCurtain(() => countdown.Countdown(() =>
          {
              game.OnRaceStart();
-             raceInfo.Resume();
+             raceInfo.StartRace();
              inGame = true;
          }));
     }

@@ -60,6 +60,9 @@ public class BackButtonHandler : MonoBehaviour
     {
         switch (nextScreen)
         {
+            case ScreenID.SELECT_GAME:
+                SwitchDestiantion(ScreenID.MAIN_MENU);
+                break;
             case ScreenID.GARAGE:
                 SwitchDestiantion(ScreenID.SELECT_GAME);
                 break;

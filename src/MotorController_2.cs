@@ -163,6 +163,7 @@ public class MotorController_2 : MonoBehaviour
         this.polyline = polyline;
 
         started = false;
+        _isAccelerating = false;
 
         Initialize(); 
 

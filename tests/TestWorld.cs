@@ -34,14 +34,35 @@ public static class TestWorld
         return gui;
     }
 
-    /// <summary>Runs the host's input lines; each touch must land.</summary>
-    public static void Play(params string[] lines)
+    /// <summary>Runs the host's input lines (each touch must land) and returns what the device printed.</summary>
+    public static string Play(params string[] lines)
     {
-        foreach (string line in lines)
+        return Output(() =>
         {
-            if (line.Contains(' ') || line is "hold" or "release" or "back") Program.Run(line);
-            else Assert.True(Program.Touch(line), "could not touch " + line);
+            foreach (string line in lines)
+            {
+                if (line.Contains(' ') || line is "hold" or "release" or "back") Program.Run(line);
+                else Assert.True(Program.Touch(line), "could not touch " + line);
+            }
+        });
+    }
+
+    /// <summary>What the device printed while running that; no script may throw in it.</summary>
+    public static string Output(System.Action run)
+    {
+        StringWriter log = new StringWriter();
+        TextWriter console = System.Console.Out;
+        System.Console.SetOut(log);
+        try
+        {
+            run();
         }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
+        return log.ToString();
     }
 
     /// <summary>The host's way from the main menu to the track screen in that mode, with the saved car.</summary>
