@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public static class Application
     {
-        public static string dataPath = "Assets";
-
         public static void Quit()
         {
             PlayerPrefs.Save();

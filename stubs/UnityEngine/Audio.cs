@@ -19,7 +19,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
         bool playing;
         bool paused;
         float startedAt;
@@ -30,7 +29,7 @@ namespace UnityEngine
             get
             {
                 if (!playing || paused || clip == null) return false;
-                return loop || playedBefore + Time.unscaledTime - startedAt < clip.length;
+                return playedBefore + Time.unscaledTime - startedAt < clip.length;
             }
         }
 
@@ -41,8 +40,6 @@ namespace UnityEngine
             playedBefore = 0;
             startedAt = Time.unscaledTime;
         }
-
-        public void Stop() { playing = false; }
 
         public void Pause()
         {

@@ -51,7 +51,6 @@ namespace UnityEngine
         {
             GameObject copy = new GameObject(source.name);
             copy.layer = source.layer;
-            copy.tag = source.tag;
             map[source] = copy;
             if (!source.activeSelf) copy.SetActive(false);
             Transform from = source.transform;

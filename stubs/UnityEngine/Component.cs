@@ -12,8 +12,6 @@ namespace UnityEngine
 
         public Transform transform { get { return go.transform; } }
 
-        public string tag { get { return go.tag; } set { go.tag = value; } }
-
         public T GetComponent<T>() { return go.GetComponent<T>(); }
 
         public Component GetComponent(Type type) { return go.GetComponent(type); }
@@ -27,8 +25,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-
-        public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -67,13 +63,7 @@ namespace UnityEngine
 
         public void StopAllCoroutines() { Engine.coroutines.ForEach(c => { if (c.owner == this) c.done = true; }); }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-
         public void Invoke(string methodName, float time) { Engine.invokes.Add((this, methodName, Time.time + time)); }
-
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.target == this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object

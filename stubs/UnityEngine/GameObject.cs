@@ -15,7 +15,6 @@ namespace UnityEngine
         bool _activeSelf = true;
 
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
 

@@ -8,10 +8,8 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<int> buttons = new HashSet<int>();
-        static readonly HashSet<int> buttonsDown = new HashSet<int>();
         static KeyCode pressed;
         static int pressedFrame = -1;
-        static int buttonFrame = -1;
 
         public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
 
@@ -19,15 +17,11 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) { return buttons.Contains(button); }
 
-        public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button) && Time.frameCount == buttonFrame; }
-
         /// <summary>Holds or releases a mouse button (host and tests).</summary>
         public static void SetMouseButton(int button, bool held)
         {
-            buttonsDown.Clear();
-            if (held && buttons.Add(button)) buttonsDown.Add(button);
-            if (!held) buttons.Remove(button);
-            buttonFrame = Time.frameCount + 1;
+            if (held) buttons.Add(button);
+            else buttons.Remove(button);
         }
 
         /// <summary>Presses a key for the next frame only (host and tests).</summary>
@@ -40,7 +34,6 @@ namespace UnityEngine
         internal static void Clear()
         {
             buttons.Clear();
-            buttonsDown.Clear();
             pressed = KeyCode.None;
         }
     }

@@ -8,9 +8,9 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum DepthTextureMode { None, Depth }
+    public enum DepthTextureMode { None }
 
-    public enum TextureFormat { ARGB32, RGBA32, RGB24 }
+    public enum TextureFormat { ARGB32 }
 
     public class Texture : Object
     {

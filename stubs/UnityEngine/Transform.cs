@@ -72,7 +72,7 @@ namespace UnityEngine
             set { localRotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 up { get { return rotation * Vector3.up; } }
 
@@ -88,8 +88,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
@@ -144,11 +142,6 @@ namespace UnityEngine
             if (_parent == null) return;
             _parent.children.Remove(this);
             _parent.children.Add(this);
-        }
-
-        public Transform Find(string name)
-        {
-            return children.Find(c => c.name == name);
         }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
