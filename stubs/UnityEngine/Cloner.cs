@@ -12,16 +12,9 @@ namespace UnityEngine
     {
         static readonly object notSerialized = new object();
 
-        internal static Object Clone(Object original, Transform parent, bool worldSpace)
+        internal static Object Clone(Object original, Transform parent)
         {
-            if (original is ScriptableObject so)
-            {
-                ScriptableObject copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
-                CopyFields(so, copy, new Dictionary<Object, Object>());
-                copy.name = so.name + "(Clone)";
-                return copy;
-            }
-            GameObject source = original is Component c ? c.gameObject : (GameObject)original;
+            GameObject source = (GameObject)original;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject root = CopyHierarchy(source, map);
             root.name = source.name + "(Clone)";
@@ -36,7 +29,7 @@ namespace UnityEngine
             }
             if (parent != null)
             {
-                root.transform.SetParent(parent, worldSpace);
+                root.transform.SetParent(parent, false);
             }
             else
             {
