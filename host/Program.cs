@@ -1,6 +1,6 @@
 // The host: does Unity's part. It builds the scenes (Scenes), loads the menu, runs the frames and
 // passes the player's touches on, one line of standard input each: a button's object name, hold,
-// release, back, wait N (seconds of game time), screen, or a slider's name and a value. On Application.Quit or at the end of input
+// release, back, background, foreground, wait N (seconds of game time), screen, or a slider's name and a value. On Application.Quit or at the end of input
 // it saves PlayerPrefs (to playerprefs.json in the working folder, or the path given as argument).
 using System;
 using System.Globalization;
@@ -43,6 +43,12 @@ public static class Program
                 Input.PressKey(KeyCode.Escape);
                 Engine.RunFrame();
                 Console.WriteLine("pressed back");
+                break;
+            case "background":
+            case "foreground":
+                Engine.ApplicationPause(words[0] == "background");
+                Engine.RunFrame();
+                Console.WriteLine("app in the " + words[0]);
                 break;
             case "wait":
                 Engine.RunFor(float.Parse(words[1], CultureInfo.InvariantCulture));

@@ -160,11 +160,11 @@ public class JobTestsRace
         AnimatedGUIController gui = Race(GameType.ARCADE);
         MotorController_2 motor = Car(gui).motor;
         Play("hold", "wait 1");
-        Engine.ApplicationPause(true);
+        Play("background");
         float distance = motor.distance;
         Play("wait 1");
         Assert.Equal(distance, motor.distance);
-        Engine.ApplicationPause(false);
+        Play("foreground");
         Play("wait 4.5");
         Assert.True(motor.distance > distance);
 
@@ -178,11 +178,11 @@ public class JobTestsRace
         Play("wait 3");
         Assert.True(motor.distance > distance);
         // the app going to the background after a resume
-        Engine.ApplicationPause(true);
+        Play("background");
         distance = motor.distance;
         Play("wait 1");
         Assert.Equal(distance, motor.distance);
-        Engine.ApplicationPause(false);
+        Play("foreground");
         Play("wait 4.5", "release", "Pause", "wait 1", "PauseRestart", "wait 8");
         Assert.Equal(("GAME", 0f, "1"), (Program.ScreenName(), motor.polylineSegmentPosition.distance, Text("Lap")));
         Play("hold", "wait 1");

@@ -41,7 +41,7 @@ public static class TestWorld
         {
             foreach (string line in lines)
             {
-                if (line.Contains(' ') || line is "hold" or "release" or "back") Program.Run(line);
+                if (line.Contains(' ') || line is "hold" or "release" or "back" or "background" or "foreground") Program.Run(line);
                 else Assert.True(Program.Touch(line), "could not touch " + line);
             }
         });
