@@ -4,7 +4,7 @@ using System;
 [Serializable]
 public class PlayerData : BaseDataClass<PlayerData>
 {
-    public DateTime lastShareDate = new DateTime(2016, 1, 1);
+    public long lastShareDate = new DateTime(2016, 1, 1).Ticks;
     public bool ratedApp;
     public string playerName = "default_user";
     public int coinAmmount;

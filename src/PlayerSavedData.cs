@@ -142,13 +142,13 @@ public class PlayerSavedData
 
     public static bool WasSharedToday()
     {
-        if (Instance.currentPlayerData.lastShareDate == DateTime.Today) return true;
+        if (Instance.currentPlayerData.lastShareDate == DateTime.Today.Ticks) return true;
         return false;
     }
 
     public static void SaveShareData()
     {
-        Instance.currentPlayerData.lastShareDate = DateTime.Today;
+        Instance.currentPlayerData.lastShareDate = DateTime.Today.Ticks;
         SaveData();
     }
 

@@ -30,7 +30,13 @@ public class UICoins : UIValueBase
     public override void Animate()
     {
 
+        if (currentTween != null)
+        {
 
+            currentTween.Kill();
+        }
+
+        currentTween = DOTween.To(() => currentCoins, x => currentCoins = x, PlayerSavedData.Instance.currentPlayerData.coinAmmount, 3f).OnUpdate(() => targetText.text = currentCoins.ToString()).Play();
     }
 
     private void OnDataLoaded(PlayerData playerData)

@@ -147,6 +147,11 @@ public class JobTestsMenu
             for (int i = 0; i < 3; i++) PopupController.Instance.IncreaseAdCount(() => done++);
         });
         Assert.Equal((3, ""), (done, log));
+        // the share day is saved: a menu visit reads it back, and the next race asks for no interstitial
+        Race(GameType.ARCADE);
+        Play("Pause", "wait 1", "PauseMenu", "wait 4");
+        Race(GameType.ARCADE);
+        Assert.DoesNotContain("Show ad requested", Play("Pause", "wait 1", "Resume", "wait 4"));
     }
 
     [Fact]
@@ -190,6 +195,12 @@ public class JobTestsMenu
         Play("wait 3.5");
         Assert.Equal(("30", 25), (Text("Coins"), PlayerSavedData.RemoveCoins(5)));
         Assert.Equal((true, false), (PlayerSavedData.HasCoins(24), PlayerSavedData.HasCoins(25)));
+        PlayerSavedData.AddCoins(40);
+        Play("wait 3.5");
+        string added = Text("Coins");
+        PlayerSavedData.RemoveCoins(15);
+        Play("wait 3.5");
+        Assert.Equal(("65", "50"), (added, Text("Coins")));
         PlayerSavedData.ChangeName("Ann");
         PlayerSavedData.SetGameRated(true);
         PlayerSavedData.SaveTrackScoreData(1, new TrackScoreData { arcadeStarRating = 2, lapTime = 9.25f });
@@ -202,7 +213,7 @@ public class JobTestsMenu
         PlayerSavedData.SaveTrackScoreData(0, new TrackScoreData { arcadeStarRating = 3 });
         PlayerSavedData.LoadGPGData(cloud, new List<int> { 0, 1, 2 }, new List<int> { 0, 1 });
         PlayerSavedData save = PlayerSavedData.Instance;
-        Assert.Equal((25, "Ann", true, 2), (save.currentPlayerData.coinAmmount, save.currentPlayerData.playerName, save.currentPlayerData.ratedApp, save.trackHighscores.GetTotalArcadeStars()));
+        Assert.Equal((50, "Ann", true, 2), (save.currentPlayerData.coinAmmount, save.currentPlayerData.playerName, save.currentPlayerData.ratedApp, save.trackHighscores.GetTotalArcadeStars()));
         Assert.True(save.IsCarLocked(1));
 
         Assert.Equal(("Rocket", "Rookie", GameType.CHASE), (AppController.GetCarData(2).carName, AppController.GetCurrentCarData().carName, AppController.GetGameFromContainer(GameType.CHASE).gameType));
