@@ -58,7 +58,8 @@ public static class Scenes
             car.carName = names[i];
             car.locked = i > 0;
             car.unlockValue = prices[i];
-            car.viewAcc = car.viewVel = 2 + i;
+            car.viewAcc = 3 + i;
+            car.viewVel = 2 + i;
             car.viewMass = 3;
             MotorData motorData = new MotorData { acceleration = 8 + 2 * i, maxVelocity = 22 + 3 * i, motorPrefab = motor, motorIdleSound = Clip("idle", 2), motorRaceSound = Clip("race", 2) };
             Set(typeof(CarData), car, "_motorData", motorData);

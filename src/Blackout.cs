@@ -21,8 +21,8 @@ public class Blackout : MonoBehaviour {
             if (!first)
             {
                 PopupController.Instance.HideBanner();
-                first = false;
             }
+            first = false;
 
         });
 	}

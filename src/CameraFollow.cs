@@ -25,8 +25,7 @@ public class CameraFollow : MonoBehaviour {
 			d *= Mathf.Clamp(targetRigidbody.velocity.magnitude / 8f, 1, maxDistanceMultipleir);
 		}
 		if (followPosition) {
-			// The offset is added after the lerp, so it is not smoothed.
-			transform.position = Vector3.Lerp(transform.position, target.transform.position  + Vector3.up * height - target.transform.forward * d, Time.deltaTime * cameraSpeed) + offset;
+			transform.position = Vector3.Lerp(transform.position, target.transform.position  + Vector3.up * height - target.transform.forward * d + offset, Time.deltaTime * cameraSpeed);
 		}
 		transform.LookAt(target);
 	}

@@ -145,7 +145,7 @@ public class Car : MonoBehaviour
 
     private void SpawnCar(bool chase)
     {
-        CarData car = AppController.Instance.currentCar;
+        CarData car = data;
 
         massValue = car.bodyData.horizontalSpringValue;
 

@@ -233,6 +233,7 @@ public class GarageController : MonoBehaviour
         SetListeners();
         SetObjects(true);
         StopAllCoroutines();
+        isRotating = false;
         carParent.DOKill();
         carParent.DOScale(1, showTime).SetEase(Ease.OutSine).SetDelay(0.1f).Play();
         carParent.DORotate(Vector3.up * (180 + currentCarIndex * deltaAngle), showTime, RotateMode.LocalAxisAdd).SetEase(Ease.OutSine).SetDelay(0.1f).Play().OnComplete(() =>

@@ -32,7 +32,7 @@ public class GarageData : BaseDataClass<GarageData>
 
     public SavedCarData GetCar(int ID)
     {
-        if (ID < savedCarData.Count)
+        if (savedCarData.ContainsKey(ID))
         {
             return  savedCarData[ID];
         }

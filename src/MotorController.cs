@@ -264,6 +264,10 @@ public class MotorController : MonoBehaviour
             {
                 Time.timeScale = 0.2f; 
             }
+            else
+            {
+                Time.timeScale = 1f;
+            }
 
         }
     }

@@ -8,6 +8,6 @@ public class MotorTest : MonoBehaviour
     public float speed = 1;
     void Update()
     {
-        transform.Translate(transform.forward * Time.deltaTime * speed);
+        transform.Translate(Vector3.forward * Time.deltaTime * speed);
     }
 }

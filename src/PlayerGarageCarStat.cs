@@ -34,10 +34,10 @@ public class PlayerGarageCarStat : MonoBehaviour
         switch (upgradeType)
         {
             case CarUpgrades.MAX_SPEED:
-                slider.UpdateValue(data.viewAcc, 5);
+                slider.UpdateValue(data.viewVel, 5);
                 break;    
             case CarUpgrades.ACCELERATION:
-                slider.UpdateValue(data.viewVel, 5); 
+                slider.UpdateValue(data.viewAcc, 5); 
                 break;    
             case CarUpgrades.MASS:
                 slider.UpdateValue(data.viewMass, 5); 

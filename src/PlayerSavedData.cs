@@ -247,7 +247,7 @@ public class PlayerSavedData
         List<UpgradableCarData> cars = new List<UpgradableCarData>();
         for (int i = 0; i < AppController.Instance.playerCars.Length; i++)
         {
-            if(Instance.currentGarageData.GetCar(i).locked)
+            if(Instance.currentGarageData.GetCar(AppController.Instance.playerCars[i].id).locked)
             cars.Add(AppController.Instance.playerCars[i]);
         }
         return cars;

@@ -48,7 +48,7 @@ public class Polyline : MonoBehaviour
     public PolylineSegment GetSegmentAtDistance(float distance)
     {
         var segment = polylineSegments[0];
-        while (distance > segment.endDistance)
+        while (distance > segment.endDistance && segment.index < polylineSegments.Length - 1)
         {
             segment = GetNextSegment(segment);
         }
@@ -68,7 +68,7 @@ public class Polyline : MonoBehaviour
 		}
 
         PolylineSegment segment = x.polylineSegments[0];
-		while (distance > segment.endDistance)
+		while (distance > segment.endDistance && segment.index < x.polylineSegments.Length - 1)
 		{
 			segment = x.GetNextSegment(segment);
 		}
@@ -267,7 +267,7 @@ public class Polyline : MonoBehaviour
                     distanceToNext = Vector3.Distance(lastParamater, pointsList[limit].position);
                 }
 
-                limit++;
+                limit = Mathf.Min(limit + 1, pointsList.Count - 1);
             }
             
             if(distanceToNext <= restDistance)
@@ -293,7 +293,7 @@ public class Polyline : MonoBehaviour
 
                 int nextParameterIndex = limit + 1;
                 float restDistanceFromPoint = Vector3.Distance(pointsList[limit].position, pointsList[nextParameterIndex].position);
-                while (restDistanceFromPoint < restDistance)
+                while (restDistanceFromPoint < restDistance && nextParameterIndex < pointsList.Count - 1)
                 {
                     nextParameterIndex++;
                     restDistanceFromPoint = Vector3.Distance(pointsList[limit].position, pointsList[nextParameterIndex].position);
@@ -397,6 +397,7 @@ public class Polyline : MonoBehaviour
 		}
 
         polylineSegments = newPolylineSegmentsList.ToArray();
+        _totalLength = float.NaN;
     }
 }
 

@@ -187,6 +187,7 @@ public class PolylineBuilder : MonoBehaviour
     public void SetWaypoints(int index, Track track)
     {
         Transform lastWaypoint = null;
+        int polylineIndex = index;
         float startDistance = 0;
         List<PolylineSegment> polylineSegments = new List<PolylineSegment>();
 
@@ -217,13 +218,13 @@ public class PolylineBuilder : MonoBehaviour
 
         }
 
-        SlotSegment slotSegment = segments[0].slots[(index + 1) % track.polylineCount];
+        SlotSegment slotSegment = segments[0].slots[(polylineIndex + 1) % track.polylineCount];
         var waypointObj = slotSegment.waypoints[0];
 
         PolylineSegment startSegment = new PolylineSegment(lastWaypoint.position, waypointObj.position, lastWaypoint.rotation, waypointObj.rotation, startDistance, flag, polylineSegments.Count);
         polylineSegments.Add(startSegment);
 
-        track[index].polylineSegments = polylineSegments.ToArray();
+        track[polylineIndex].polylineSegments = polylineSegments.ToArray();
     }
 
     public void CreatePolylineSegments(List<PolylineSegment> polylineSegments, SlotSegment slotSegment, ref Transform lastWaypoint, RouteFlag flag, ref float startDistance)

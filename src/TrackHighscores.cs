@@ -19,9 +19,9 @@ public class TrackHighscores : BaseDataClass<TrackHighscores>
     {
         int stars = 0;
 
-        for (int i = 0; i < trackTimes.Count; i++)
+        foreach (TrackScoreData score in trackTimes.Values)
         {
-            stars += trackTimes[i].arcadeStarRating;
+            stars += score.arcadeStarRating;
         }
 
         return stars;

@@ -20,6 +20,7 @@ public class TrackScoreData
 
     public TrackScoreData(TrackScoreData data)
     {
+        trackLocked = data.trackLocked;
         lapTime = data.lapTime;
         totalArcadeTime = data.totalArcadeTime;
         arcadeStarRating = data.arcadeStarRating;

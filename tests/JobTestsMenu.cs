@@ -105,9 +105,10 @@ public class JobTestsMenu
 
         Transform chosen = null;
         GarageController.OnCarSelected = car => chosen = car;
-        Play("OlderNext", "OlderSelect");
+        // the older garage turns on after it was closed mid-turn
+        Play("OlderNext", "back", "wait 2", "Arcade", "wait 3", "OlderNext", "OlderSelect");
         GarageController.OnCarSelected = null;
-        Assert.Equal(("Racer", 1, "Racer"), (chosen.name, SavedPlayer().carID, AppController.Instance.currentCar.carName));
+        Assert.Equal(("Rocket", 2, "Rocket"), (chosen.name, SavedPlayer().carID, AppController.Instance.currentCar.carName));
 
         Play("NextCar", "wait 1", "SelectCar", "wait 3");
         Assert.Equal(("SELECT_TRACK", "Rookie", 0), (Program.ScreenName(), AppController.Instance.currentCar.carName, SavedPlayer().carID));

@@ -14,6 +14,21 @@ public class JobTestsTools
         Assert.True(Vector3.Distance(expected, actual) < 0.001f, expected + " != " + actual);
     }
 
+    // A lane through those points, one segment between each two.
+    static Polyline Line(params Vector3[] points)
+    {
+        Polyline line = new GameObject("Line").AddComponent<Polyline>();
+        float start = 0;
+        line.polylineSegments = new PolylineSegment[points.Length - 1];
+        for (int i = 0; i < line.polylineSegments.Length; i++)
+        {
+            line.polylineSegments[i] = new PolylineSegment(points[i], points[i + 1], Quaternion.identity, Quaternion.identity, start, RouteFlag.Straight, i);
+            start = line.polylineSegments[i].endDistance;
+        }
+        line.nextPolyline = line;
+        return line;
+    }
+
     static Transform Child(string name, Transform parent, Vector3 position)
     {
         Transform child = new GameObject(name).transform;
@@ -56,6 +71,13 @@ public class JobTestsTools
         Assert.Equal(lane.divided.Count, lane.polylineSegments.Length + 1);
         Assert.InRange(lane.polylineSegments.Max(s => s.length), 0.45f, 0.5001f);
         Near(at10, lane.polylineSegments[20].startPosition);
+        Assert.Equal(lane.polylineSegments.Sum(s => s.length), lane.totalLength, 4);
+        // the other resampling: a long last piece, and last points closer together than a piece
+        foreach (Polyline piece in new[] { Line(Vector3.zero, Vector3.forward, Vector3.forward * 2, Vector3.forward * 12), Line(Vector3.zero, Vector3.forward * 10, Vector3.forward * 10.1f, Vector3.forward * 10.2f) })
+        {
+            Output(piece.dividedSpline);
+            Near(piece.polylineSegments[^1].endPosition, piece.newPolylineSegmentsList[^1].endPosition);
+        }
 
         Collider collider = order[1].gameObject.AddComponent<Collider>();
         MeshRenderer renderer = order[1].gameObject.AddComponent<MeshRenderer>();
@@ -121,6 +143,7 @@ public class JobTestsTools
         chase.height = 1;
         chase.followPosition = true;
         chase.cameraSpeed = 60;
+        chase.offset = Vector3.right;
         WheelsController wheels = new GameObject("Wheels").AddComponent<WheelsController>();
         wheels.wheels = new[] { Child("Wheel", wheels.transform, Vector3.zero) };
         wheels.carRigidbody = target;
@@ -138,7 +161,7 @@ public class JobTestsTools
         rail.offset = -0.5f;
         Engine.RunFrame();
         Engine.RunFrame();
-        Near(target.position + new Vector3(0, 1, -6), chase.transform.position);
+        Near(target.position + new Vector3(1, 1, -6), chase.transform.position);
         Assert.Equal(0f, Vector3.Angle(target.position - chase.transform.position, chase.transform.forward), 1);
         Assert.Equal(64f, wheels.wheels[0].localEulerAngles.x, 1);
         Near(new Vector3(10, 0, 10), rail.transform.position);
@@ -146,6 +169,7 @@ public class JobTestsTools
 
         MotorTest mover = new GameObject("Mover").AddComponent<MotorTest>();
         mover.speed = 2;
+        mover.transform.rotation = Quaternion.Euler(0, 90, 0);
         Follower follower = new GameObject("Follower").AddComponent<Follower>();
         follower.target = Child("Post", null, new Vector3(10, 0, 0));
         MotorController older = new GameObject("OlderMotor").AddComponent<MotorController>();
@@ -161,10 +185,18 @@ public class JobTestsTools
         motor.StartRace();
         Output(() => Program.Run("wait 3"));
         Assert.InRange(motor.velocity, 7f, 9f);
-        Assert.Equal(6f, mover.transform.position.z, 1);
+        Assert.Equal(6f, mover.transform.position.x, 1);
         Assert.InRange(Vector3.Distance(follower.transform.position, follower.target.position), 1.9f, 2f);
         Assert.Equal((1, track[0]), (laps, older.polyline));
         Near(track[0].GetPosition(older.polylineSegmentPosition.distance), older.pinRigidbody.position);
+        // a drop slows time only while the force falls; the slow camera keeps its offset once the target stops
+        target.velocity = Vector3.zero;
+        chase.cameraSpeed = 20;
+        older.polyline = Line(Vector3.zero, Vector3.forward * 5, new Vector3(0, -1, 6), new Vector3(0, -1, 40));
+        older.Initialize();
+        Play("wait 3");
+        Assert.Equal(1f, Time.timeScale);
+        Near(target.position + new Vector3(1, 1, -3), chase.transform.position);
 
         CarBody body = new GameObject("OlderBody", typeof(Rigidbody), typeof(Collider)).AddComponent<CarBody>();
         body.rigidbody = body.GetComponent<Rigidbody>();

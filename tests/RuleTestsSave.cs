@@ -46,5 +46,13 @@ public class RuleTestsSave
         Assert.Equal((false, false, true), (save.currentGarageData.GetCar(0).locked, save.currentGarageData.GetCar(1).locked, save.currentGarageData.GetCar(2).locked));
         Assert.Equal((40, 1), (save.currentPlayerData.coinAmmount, save.currentPlayerData.carID));
         Assert.Equal(2, PlayerSavedData.GetTotalArcadeStars());
+
+        // look-ups go by id, whatever ids the assets use, and a copied score keeps its lock
+        GarageData garage = new GarageData();
+        garage.savedCarData.Add(5, new SavedCarData(true));
+        TrackHighscores highscores = new TrackHighscores();
+        highscores.trackTimes.Add(1, new TrackScoreData(true) { arcadeStarRating = 2 });
+        highscores.trackTimes.Add(2, new TrackScoreData { arcadeStarRating = 1 });
+        Assert.Equal((true, 3, true), (garage.GetCar(5).locked, highscores.GetTotalArcadeStars(), new TrackScoreData(highscores.GetTrackScore(1)).trackLocked));
     }
 }

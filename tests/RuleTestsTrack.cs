@@ -64,5 +64,12 @@ public class RuleTestsTrack
         for (int i = 0; i < 1000 && laps < 2; i++) Engine.RunFrame();
         Assert.Same(lane, motor.polyline);
         Assert.Equal(lane.totalLength + track[1].totalLength + motor.polylineSegmentPosition.distance, motor.distance, 0.01f);
+
+        // with a crossover on the way each lane keeps its start, and its end still leads onto the next lane's start
+        TestWorld.Reset(false);
+        track = TestWorld.Track((RouteFlag.Straight, 10, 0), (RouteFlag.Cross, 5, 0), (RouteFlag.Straight, 10, 0));
+        Assert.Equal(-0.5f, track[0].firstSegment.startPosition.x, 3);
+        Assert.Equal(track[1].firstSegment.startPosition, track[0].polylineSegments[^1].endPosition);
+        Assert.Equal(track[0].firstSegment.startPosition, track[1].polylineSegments[^1].endPosition);
     }
 }
