@@ -189,7 +189,7 @@ public class AnimatedRaceInfoController : MonoBehaviour
                 float changingValue = currentArcadeLimit;
                 currentArcadeLimit = nextLimit;
 
-                DOTween.To(() => changingValue, x =>
+                limitTween = DOTween.To(() => changingValue, x =>
                 {
                     changingValue = x;
                 },
@@ -232,11 +232,13 @@ public class AnimatedRaceInfoController : MonoBehaviour
 
     public void Restart()
     {
+        limitTween?.Kill();
         Initialize(currentGameType);
     }
 
     float counter;
     bool lapCountPaused;
+    Tween limitTween;
 
     public void OnLapCompleted(int lapCount)
     {
@@ -281,7 +283,7 @@ public class AnimatedRaceInfoController : MonoBehaviour
                     int changingValue = currentChaseLimit;
                     currentChaseLimit = nextLimit;
 
-                    DOTween.To(() => changingValue, x =>
+                    limitTween = DOTween.To(() => changingValue, x =>
                     {
                         changingValue = x;
                     }

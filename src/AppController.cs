@@ -348,10 +348,6 @@ public class AppController : MonoBehaviour
 
     public IEnumerator PlayQueue(List<AudioClip> clips, AudioSource source)
     {
-        // The chosen source is not playing until this frame passes, so a PlayAudio call in the
-        // same frame can still pick it.
-        yield return null;
-
         for (int i = 0; i < clips.Count; i++)
         {
             source.clip = clips[i];

@@ -56,6 +56,7 @@ public class PlayerTrackInfo : MonoBehaviour
     {
 
         starsController.EnableStars(true);
+        starsController.SetStars(ammount);
     }
 
     private void StarsOff()
@@ -99,7 +100,7 @@ public class PlayerTrackInfo : MonoBehaviour
             case GameType.ENDLESS:
 
                 StarsOff();
-                SetText("Lap Record: \n" + baseData.lapTime);
+                SetText("Lap Record: \n" + GetLapRecord(baseData.lapTime));
                 break;
         }
     }

@@ -217,7 +217,7 @@ public class PlayerTrackSelect : MonoBehaviour
 
         StartCoroutine(SwitchSelected(true));
 
-        if (AppController.Instance.trackContainer.tracksList[currentTrackIndex].locked)
+        if (PlayerSavedData.Instance.trackHighscores.GetTrackScore(AppController.Instance.trackContainer.tracksList[currentTrackIndex].trackID).trackLocked)
         {
 
             lockScript.ShowLock();

@@ -149,6 +149,7 @@ public class Polyline : MonoBehaviour
                 return;
             }
 
+            var randomState = UnityEngine.Random.state;
             UnityEngine.Random.InitState(12345);
             var lastLine = UnityEngine.Random.Range(0, colorsArray.Length);
 
@@ -166,6 +167,8 @@ public class Polyline : MonoBehaviour
 
                 Gizmos.DrawLine(divided[x].transform.position, divided[x + 1].transform.position);
             }
+
+            UnityEngine.Random.state = randomState;
 		}
     }
 
@@ -200,10 +203,12 @@ public class Polyline : MonoBehaviour
 
         if (divided.Count > 0)
         {
+            var oldGroup = divided[0].transform.parent;
             for (int x = 0; x < divided.Count; x++)
             {
                 DestroyImmediate(divided[x]);
             }
+            DestroyImmediate(oldGroup.gameObject);
 
             divided = new List<GameObject>();
         }
@@ -319,10 +324,12 @@ public class Polyline : MonoBehaviour
 
         if (divided.Count > 0)
         {
+            var oldGroup = divided[0].transform.parent;
             for (int x = 0; x < divided.Count; x++)
             {
                 DestroyImmediate(divided[x]);
             }
+            DestroyImmediate(oldGroup.gameObject);
 
             divided = new List<GameObject>();
         }

@@ -73,7 +73,7 @@ public class Screenshot : MonoBehaviour
 
         for (int i = 0; i < shotsToTake; i++)
         {
-            SaveScreenshotToFile("Assets/" + SceneManager.GetActiveScene().name + "_" + i + ".png");
+            Destroy(SaveScreenshotToFile("Assets/" + SceneManager.GetActiveScene().name + "_" + i + ".png"));
 
             yield return new WaitForSeconds(.1F);
             currentRotation += Vector3.up * deltaAngle;

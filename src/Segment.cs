@@ -50,11 +50,11 @@ public class SlotSegment : MonoBehaviour
     {
         if (state == 1)
         {
-            state = 1;
+            state = -1;
         }
         else
         {
-            state = -1;
+            state = 1;
         }
         var result = transform.GetChildren();
         
@@ -123,7 +123,7 @@ public class Segment : MonoBehaviour
         int count = 0;
         foreach (var item in slots)
         {
-            Gizmos.color = colorArray[count];
+            Gizmos.color = colorArray[count % colorArray.Length];
             count++;
             Gizmos.DrawWireSphere(item.waypoints[0].position, 1f);
 

@@ -12,6 +12,12 @@ public class UICoins : UIValueBase
         PlayerSavedData.OnPlayerDataLoadComplete += OnDataLoaded;
     }
 
+    private void OnDestroy()
+    {
+
+        PlayerSavedData.OnPlayerDataLoadComplete -= OnDataLoaded;
+    }
+
     private void OnEnable()
     {
 
@@ -76,6 +82,12 @@ public class UIName : UIValueBase
     {
 
         PlayerSavedData.OnPlayerDataLoadComplete += ChangeName;
+    }
+
+    private void OnDestroy()
+    {
+
+        PlayerSavedData.OnPlayerDataLoadComplete -= ChangeName;
     }
 
     private void OnEnable()

@@ -76,7 +76,7 @@ public class JobTestsMenu
         Assert.Equal(new[] { "2", "3", "2", "1" }, Texts("TrackRecord", "StarGoal1", "StarGoal2", "StarGoal3"));
         Assert.True(stars.starsList.TrueForAll(s => s.transform.parent.gameObject.activeSelf));
         Play("back", "wait 2", "Endless", "wait 3");
-        Assert.Equal((GameType.ENDLESS, "Lap Record: \n9.25"), (AppController.currentGameData.gameType, Text("TrackRecord")));
+        Assert.Equal((GameType.ENDLESS, "Lap Record: \n0:09:25"), (AppController.currentGameData.gameType, Text("TrackRecord")));
         Assert.False(stars.starsList.Exists(s => s.transform.parent.gameObject.activeSelf));
     }
 

@@ -1,9 +1,21 @@
-// Stand-in for Unity's Random (UnityEngine): one shared generator, randomly seeded, reseeded by InitState.
+// Stand-in for Unity's Random (UnityEngine): one shared generator, randomly seeded, reseeded by InitState, saved and put back through state.
 namespace UnityEngine
 {
     public static class Random
     {
         static System.Random generator = new System.Random();
+
+        // A saved state is the generator itself, which InitState replaces rather than changes.
+        public struct State
+        {
+            internal System.Random generator;
+        }
+
+        public static State state
+        {
+            get => new State { generator = generator };
+            set => generator = value.generator;
+        }
 
         public static void InitState(int seed)
         {
