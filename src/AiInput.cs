@@ -49,7 +49,7 @@ public class AiInput : AbstractVehicleInput
             motor.isAccelerating = false;
     }
 
-    float getRangeOnSegment(PolylineSegment segment)
+    float GetRangeOnSegment(PolylineSegment segment)
     {
         switch(segment.flag)
         {
@@ -76,7 +76,7 @@ public class AiInput : AbstractVehicleInput
 
     float VelocityRange()
     {
-        var distancec = 0F;
+        var distance = 0F;
         var currentSegment = this.currentSegment;
         cur = currentSegment.flag;
         var remainingBreakingDistance = distanceToBrake;
@@ -87,15 +87,15 @@ public class AiInput : AbstractVehicleInput
         // At zero velocity the stopping distance is 0, so the loop never runs.
         while(remainingBreakingDistance > 0)
         {
-            var segementLength = polylineSegmentPosition.remaindedDistanceToEnd;
+            var segmentLength = polylineSegmentPosition.remainingDistanceToEnd;
 
             // The current segment (distance 0) and any segment starting within 0.3 units are
             // skipped, so limits come only from segments further ahead.
-            if(distancec > 0.3f)
-                list.Add(maxVelocity(distancec + distOffset, getRangeOnSegment(currentSegment)));
+            if(distance > 0.3f)
+                list.Add(MaxVelocity(distance + distOffset, GetRangeOnSegment(currentSegment)));
 
-            remainingBreakingDistance -= segementLength;
-            distancec += segementLength;
+            remainingBreakingDistance -= segmentLength;
+            distance += segmentLength;
             currentSegment = polyline.GetNextSegment(currentSegment);
             polylineSegmentPosition.Reset(currentSegment);
         }
@@ -111,7 +111,7 @@ public class AiInput : AbstractVehicleInput
         return min * Random.Range(0.93F, 1.05F);
     }
 
-    float maxVelocity(float distance, float endVelocity)
+    float MaxVelocity(float distance, float endVelocity)
     {
         if(distance < 0) return endVelocity;
         // Unlimited segments return at once instead of going through the square root.

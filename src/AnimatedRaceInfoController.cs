@@ -319,6 +319,6 @@ public class AnimatedRaceInfoController : MonoBehaviour
     string GetStringFromTime(float time)
     {
         System.TimeSpan curTime = System.TimeSpan.FromSeconds(time);
-        return string.Format("{0:0}:{1:00}:{2:00}", Mathf.Floor((float)curTime.TotalMinutes), Mathf.Floor((float)curTime.Seconds), Mathf.Floor((float)curTime.Milliseconds / 10f));
+        return string.Format("{0:0}:{1:00}:{2:00}", Mathf.Floor((float)curTime.TotalMinutes), Mathf.Floor(curTime.Seconds), Mathf.Floor(curTime.Milliseconds / 10f));
     }
 }

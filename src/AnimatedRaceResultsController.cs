@@ -476,9 +476,9 @@ public class AnimatedRaceResultsController : MonoBehaviour
     }
 
     /// <summary>
-    /// Set new Motivational text based on game mode
+    /// Get new Motivational text based on game mode
     /// </summary>
-    string SetMotivationalText()
+    string GetMotivationalText()
     {
         string value = string.Empty;
 
@@ -536,7 +536,7 @@ public class AnimatedRaceResultsController : MonoBehaviour
 
     IEnumerator TypeMotivational(TextMeshProUGUI target)
     {
-        string toType = SetMotivationalText();
+        string toType = GetMotivationalText();
 
         yield return null;
         for (int i = 1; i <= toType.Length; i++)
@@ -556,6 +556,6 @@ public class AnimatedRaceResultsController : MonoBehaviour
         }
 
         TimeSpan timeSpan = TimeSpan.FromSeconds(time);
-        return string.Format("{0:0}:{1:00}:{2:00}", Mathf.Floor((float)timeSpan.TotalMinutes), Mathf.Floor((float)timeSpan.Seconds), Mathf.Floor((float)timeSpan.Milliseconds / 10f));
+        return string.Format("{0:0}:{1:00}:{2:00}", Mathf.Floor((float)timeSpan.TotalMinutes), Mathf.Floor(timeSpan.Seconds), Mathf.Floor(timeSpan.Milliseconds / 10f));
     }
 }

@@ -320,7 +320,7 @@ public class AppController : MonoBehaviour
                 }
                 else
                 {
-                    Instance.audioList[i].volume = (volume) * OptionsControl.sfxVolume;
+                    Instance.audioList[i].volume = volume * OptionsControl.sfxVolume;
                 }
 
                 Instance.audioList[i].clip = clip;

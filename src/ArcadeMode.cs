@@ -7,11 +7,11 @@ public class ArcadeMode : Game
     int currentPlayerLap;
     public int currentEnemyLap;
 
-    public ArcadeMode(HumanPlayer player, Player oponent, GameData data)
+    public ArcadeMode(HumanPlayer player, Player opponent, GameData data)
     {
         this.players = new Player[]
         {
-            player, oponent
+            player, opponent
         };
     }
 

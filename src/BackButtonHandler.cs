@@ -51,7 +51,7 @@ public class BackButtonHandler : MonoBehaviour
         }
     }
 
-    private void SwitchDestiantion(ScreenID nextScreen)
+    private void SwitchDestination(ScreenID nextScreen)
     {
         button.targetScreen = nextScreen;
     }
@@ -61,16 +61,16 @@ public class BackButtonHandler : MonoBehaviour
         switch (nextScreen)
         {
             case ScreenID.SELECT_GAME:
-                SwitchDestiantion(ScreenID.MAIN_MENU);
+                SwitchDestination(ScreenID.MAIN_MENU);
                 break;
             case ScreenID.GARAGE:
-                SwitchDestiantion(ScreenID.SELECT_GAME);
+                SwitchDestination(ScreenID.SELECT_GAME);
                 break;
             case ScreenID.SELECT_TRACK:
-                SwitchDestiantion(ScreenID.GARAGE);
+                SwitchDestination(ScreenID.GARAGE);
                 break;
             case ScreenID.OPTIONS:
-                SwitchDestiantion(ScreenID.SELECT_GAME);
+                SwitchDestination(ScreenID.SELECT_GAME);
                 break;
         }
     }

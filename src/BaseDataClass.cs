@@ -5,8 +5,7 @@ public class BaseDataClass<T>
 {
     public string ToJson()
     {
-        string value = JsonUtility.ToJson(this);
-        return value;
+        return JsonUtility.ToJson(this);
     }
 
     public static T FromJson(T desired, string json, Action OnNewData = null)

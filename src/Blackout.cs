@@ -13,7 +13,7 @@ public class Blackout : MonoBehaviour {
         blackoutImage.gameObject.SetActive(true);
 
 
-        (blackoutImage.DOFade(0, .6f).SetDelay(1f).SetEase(easing).Play()).OnComplete(() =>
+        blackoutImage.DOFade(0, .6f).SetDelay(1f).SetEase(easing).Play().OnComplete(() =>
         {
 
             this.gameObject.SetActive(false);

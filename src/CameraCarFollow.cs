@@ -132,7 +132,7 @@ public class CameraCarFollow : MonoBehaviour {
 	/// FixedUpdate starts only when the move completes.
 	/// </summary>
 	void SetupCameraPosition (Vector3 targetPos) {
-		var reposeTween = transform
+		transform
 		.DORotate (Quaternion.LookRotation (target.position - targetPos).eulerAngles, 1f, RotateMode.Fast)
 		.SetEase (Ease.InOutSine)
 		.Play ();

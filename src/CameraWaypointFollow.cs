@@ -52,7 +52,7 @@ public class CameraWaypointFollow : MonoBehaviour {
 	Vector3 GetPointAtDistance(float distance) {
 		// The segment runs from waypoint index to index+1, with neighbours on both sides wrapped
 		// around the loop as curve controls.
-		int index = FindindexAtDistance(distance);
+		int index = FindIndexAtDistance(distance);
 
 		Vector3 p0 = waypoints[(index - 1 + waypoints.Count) % waypoints.Count].position;
 		Vector3 p1 = waypoints[index].position;
@@ -65,7 +65,7 @@ public class CameraWaypointFollow : MonoBehaviour {
 		return CatmullRom(p0, p1, p2, p3, i);
 	}
 
-	int FindindexAtDistance(float distance) {
+	int FindIndexAtDistance(float distance) {
 		return BinarySearch(0, distances.Length - 1, distance);
 	}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class Car : MonoBehaviour
 {
-    private float massValue = 0;
+    private float springValue = 0;
     private float deltaRotationValue = 0;
     private float tiltAngleDelta = 0;
 
@@ -22,7 +22,7 @@ public class Car : MonoBehaviour
 
     public static Car InstantiateCar(CarData carData, Polyline polyline, bool chase)
     {
-        Car newCar = (new GameObject()).AddComponent<Car>();
+        Car newCar = new GameObject().AddComponent<Car>();
         newCar.name = "Car";
 
         newCar.data = carData;
@@ -35,14 +35,14 @@ public class Car : MonoBehaviour
 
     public void SpawnMotor(CarData currentCarData)
     {
-        MotorData gameObjectData = currentCarData.motorData;
+        MotorData motorData = currentCarData.motorData;
 
         GameObject motorGameObject = Instantiate(currentCarData.motorData.motorPrefab);
         motorGameObject.transform.parent = transform;
 
         motor = motorGameObject.GetComponent<MotorController_2>();
 
-        motor.ApplyData(gameObjectData);
+        motor.ApplyData(motorData);
         
         motor.polyline = this.polyline;
         motor.flagChange += OnFlagChange;
@@ -55,7 +55,7 @@ public class Car : MonoBehaviour
 
     public void SpawnBody(CarData currentCarData, bool chase)
     {
-        CarBodyData gameObjectData = data.bodyData;
+        CarBodyData bodyData = data.bodyData;
 
         GameObject bodyGameObject = Instantiate(currentCarData.bodyData.carBody);
 
@@ -69,8 +69,8 @@ public class Car : MonoBehaviour
 
         configurableJointData = AppController.Instance.defaultConfigurableJointData;
 
-        tiltAngleDelta = gameObjectData.tiltAngleDelta;
-        deltaRotationValue = gameObjectData.deltaRotationValue;
+        tiltAngleDelta = bodyData.tiltAngleDelta;
+        deltaRotationValue = bodyData.deltaRotationValue;
 
         motorIdleAudio = body.motorIdleAudio;
         motorWorkAudio = body.motorWorkAudio;
@@ -89,7 +89,7 @@ public class Car : MonoBehaviour
         motorWorkAudio.Play();
 
         body.AddJoint(configurableJointData).connectedBody = motor.GetComponent<Rigidbody>();
-        body.ApplyData(gameObjectData);
+        body.ApplyData(bodyData);
 
         JoinBodyWithEngine();
     }
@@ -145,12 +145,10 @@ public class Car : MonoBehaviour
 
     private void SpawnCar(bool chase)
     {
-        CarData car = data;
+        springValue = data.bodyData.horizontalSpringValue;
 
-        massValue = car.bodyData.horizontalSpringValue;
-
-        SpawnMotor(car);
-        SpawnBody(car, chase);
+        SpawnMotor(data);
+        SpawnBody(data, chase);
     }
 
     public void Restart()
@@ -220,11 +218,11 @@ public class Car : MonoBehaviour
 
         body.AddJoint(configurableJointData).connectedBody = motor.GetComponent<Rigidbody>();
 
-        SoftJointLimitSpring newValue = new SoftJointLimitSpring();
-        newValue.spring = massValue;
-        newValue.damper = 1;
+        SoftJointLimitSpring limitSpring = new SoftJointLimitSpring();
+        limitSpring.spring = springValue;
+        limitSpring.damper = 1;
 
-        body.GetComponent<ConfigurableJoint>().angularXLimitSpring = newValue;
+        body.GetComponent<ConfigurableJoint>().angularXLimitSpring = limitSpring;
     }
 
     private float ClampRotation(float value)

@@ -29,11 +29,10 @@ public class CarInfo : MonoBehaviour
         accSlider.value = carData.motorData.acceleration/20;
         speedSlider.value = carData.motorData.maxVelocity/40;
 
-        if (carData is UpgradableCarData)
+        if (carData is UpgradableCarData data)
         {
             massUpgradeButton.onClick.AddListener(UpgradeMass);
 
-            UpgradableCarData data = (UpgradableCarData)carData;
             massUpgradeText.text = data.bodyData.mass.ToString();
             accUpgradeText.text = data.motorData.acceleration.ToString();
             speedUpgradeText.text = data.motorData.maxVelocity.ToString();

@@ -48,7 +48,7 @@ public static class ExtensionMethods
 
             if (value != null)
             {
-                list.Add(child.GetComponent<T>());
+                list.Add(value);
             }
         }
         return list.ToArray();

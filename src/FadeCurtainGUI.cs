@@ -43,8 +43,8 @@ public class FadeCurtainGUI : MonoBehaviour
     {
         group.blocksRaycasts = value;
         group.interactable = value;
-        background.fillAmount = (value) ? 0 : 1;
-        group.alpha = (value) ? 1 : 0;
+        background.fillAmount = value ? 0 : 1;
+        group.alpha = value ? 1 : 0;
     }
 
     public void ShowCurtain(System.Action OnComplete = null, float delay = 0f, bool fade = false)

@@ -123,7 +123,7 @@ public class GarageController : MonoBehaviour
         deltaAngle = (1f / numBodies) * 360f;
         for (int i = 1; i < numBodies + 1; i++)
         {
-            float rad = (float)i * (1 / (float)numBodies) * Mathf.PI * 2;
+            float rad = i * (1 / (float)numBodies) * Mathf.PI * 2;
             circlePositions.Add(new Vector3(Mathf.Sin(rad) * circleRadius, carParent.position.y, Mathf.Cos(rad) * circleRadius));
             
         }
@@ -145,9 +145,9 @@ public class GarageController : MonoBehaviour
             body.transform.localScale = Vector3.one;
 
             go.transform.position = circlePositions[i];
-            Vector3 _dir = spawnedCars[i].position - carParent.position;
-            if (_dir != Vector3.zero)
-                spawnedCars[i].rotation = Quaternion.LookRotation(_dir);
+            Vector3 direction = spawnedCars[i].position - carParent.position;
+            if (direction != Vector3.zero)
+                spawnedCars[i].rotation = Quaternion.LookRotation(direction);
 
 
             // Miro hacia el centro y le añado x offset
@@ -176,7 +176,7 @@ public class GarageController : MonoBehaviour
     }
     IEnumerator HighlightSelected(bool value)
     {
-        yield return spawnedCars[currentCarIndex].DOScale(Vector3.one * (1 + (value ? ((float)scaleIncrease / 100) : 0)), highlightDuration).Play().WaitForCompletion();
+        yield return spawnedCars[currentCarIndex].DOScale(Vector3.one * (1 + (value ? (scaleIncrease / 100) : 0)), highlightDuration).Play().WaitForCompletion();
     }
 
     #endregion

@@ -28,15 +28,15 @@ public class MenuAudioController : MonoBehaviour
 
         OptionsControl.OnMusicVolumeChanged += ChangeMusicValue;
 
-        StartCoroutine(DelayedMusiStart());
+        StartCoroutine(DelayedMusicStart());
     }
 
-    IEnumerator DelayedMusiStart()
+    IEnumerator DelayedMusicStart()
     {
         yield return new WaitForSeconds(.1f);
 
         // With music volume 1 and audioVolume 0.1, this gives 0.1.
-        source.volume = (OptionsControl.musicVolume) * audioVolume;
+        source.volume = OptionsControl.musicVolume * audioVolume;
         source.Play();
     }
 
@@ -67,6 +67,6 @@ public class MenuAudioController : MonoBehaviour
 
     void ChangeMusicValue(float value)
     {
-        source.volume = (value) * audioVolume;
+        source.volume = value * audioVolume;
     }
 }

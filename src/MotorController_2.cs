@@ -106,7 +106,6 @@ public class MotorController_2 : MonoBehaviour
             }
 
             _paused = value; 
-            return;
         }
     }
 

@@ -23,14 +23,14 @@ public class PlayerData : BaseDataClass<PlayerData>
         carID = newCarID;
     }
 
-    public void AddCoins(int ammount)
+    public void AddCoins(int amount)
     {
-        coinAmmount += ammount;
+        coinAmmount += amount;
     }
 
-    public void RemoveCoint(int ammount)
+    public void RemoveCoins(int amount)
     {
-        coinAmmount -= ammount;
+        coinAmmount -= amount;
     }
 
     public void ChangeName(string newName)

@@ -22,12 +22,12 @@ public class PlayerDataUI : MonoBehaviour
 
 	}
 
-	void OnCoinsUpdated(int currentAmmount)
+	void OnCoinsUpdated(int currentAmount)
 	{
 
 	}
 
-	void OnEnergyUpdated(int currentAmmount)
+	void OnEnergyUpdated(int currentAmount)
 	{
 
 	}

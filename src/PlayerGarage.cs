@@ -97,7 +97,7 @@ public class PlayerGarage : MonoBehaviour
         deltaAngle = (1f / numBodies) * 360f;
         for (int i = 1; i < numBodies + 1; i++)
         {
-            float rad = (float)i * (1 / (float)numBodies) * Mathf.PI * 2;
+            float rad = i * (1 / (float)numBodies) * Mathf.PI * 2;
             carPositions.Add(new Vector3(Mathf.Sin(rad) * circleRadius, garageParent.position.y, Mathf.Cos(rad) * circleRadius));
         }
         carPositions.Reverse();
@@ -119,9 +119,9 @@ public class PlayerGarage : MonoBehaviour
             body.transform.localScale = Vector3.one * baseScale;
 
             go.transform.position = carPositions[i];
-            Vector3 _dir = go.transform.position - garageParent.position;
-            if (_dir != Vector3.zero){
-                go.transform.rotation = Quaternion.LookRotation(_dir);
+            Vector3 direction = go.transform.position - garageParent.position;
+            if (direction != Vector3.zero){
+                go.transform.rotation = Quaternion.LookRotation(direction);
                 go.transform.RotateAround(spawnedCars[i].position, Vector3.up, rotationOffset);
             }
         }
@@ -144,11 +144,11 @@ public class PlayerGarage : MonoBehaviour
 
     IEnumerator HighlightSelected(bool value)
     {
-        yield return spawnedCars[currentCarIndex].DOScale(Vector3.one * (baseScale + (value ? ((float)scaleIncrease / 100) * baseScale : 0)), highlightDuration).Play().WaitForCompletion();
+        yield return spawnedCars[currentCarIndex].DOScale(Vector3.one * (baseScale + (value ? (scaleIncrease / 100) * baseScale : 0)), highlightDuration).Play().WaitForCompletion();
     }
     void HighlightSelectedNoDelay(bool value)
     {
-        spawnedCars[currentCarIndex].DOScale(Vector3.one * (baseScale + (value ? ((float)scaleIncrease / 100) * baseScale : 0)), highlightDuration).Play();
+        spawnedCars[currentCarIndex].DOScale(Vector3.one * (baseScale + (value ? (scaleIncrease / 100) * baseScale : 0)), highlightDuration).Play();
     }
 
     IEnumerator SwitchSelected(bool increase)

@@ -116,9 +116,9 @@ public class PlayerSavedData
 
     #region Checkers and Informators
     #region Coin Checkers and Informators
-    public static bool HasCoins(int ammount)
+    public static bool HasCoins(int amount)
     {
-        if (Instance.currentPlayerData.coinAmmount > ammount) return true;
+        if (Instance.currentPlayerData.coinAmmount > amount) return true;
         if (OnHasNoCoins != null) OnHasNoCoins();
         return false;
     }
@@ -206,7 +206,7 @@ public class PlayerSavedData
         float lapTime = Instance.trackHighscores.GetTrackScore(id).lapTime;
         if (lapTime > 10000) return "No data";
         TimeSpan t = TimeSpan.FromSeconds(lapTime);
-        return string.Format("{0:0}:{1:00}:{2:00}", Mathf.Floor((float)t.TotalMinutes), Mathf.Floor((float)t.Seconds), Mathf.Floor(t.Milliseconds / 10f));
+        return string.Format("{0:0}:{1:00}:{2:00}", Mathf.Floor((float)t.TotalMinutes), Mathf.Floor(t.Seconds), Mathf.Floor(t.Milliseconds / 10f));
     }
 
     public static void SaveTrackScoreData(int trackID, TrackScoreData newData)

@@ -38,15 +38,15 @@ public class PlayerStars : MonoBehaviour
 		}
 	}
 
-	public void SetStars(int ammount)
+	public void SetStars(int amount)
 	{
 		int markedStars = GetMarkedStars();
 
-		int dif = ammount - markedStars;
+		int dif = amount - markedStars;
 
 		if(dif < 0)
 		{
-			for (int i = markedStars - 1; i > ammount - 1; i--)
+			for (int i = markedStars - 1; i > amount - 1; i--)
 			{
 				starsList[i].MarkStar(false, (3 - i) * delayBetweenStars, null);
 			}
@@ -54,7 +54,7 @@ public class PlayerStars : MonoBehaviour
 
 		if(dif > 0)
 		{
-			for (int i = markedStars; i < ammount; i++)
+			for (int i = markedStars; i < amount; i++)
 			{
 				AudioClip toPlay = null;
 

@@ -52,11 +52,11 @@ public class PlayerTrackInfo : MonoBehaviour
         textMesh.text = newText;
     }
 
-    private void ShowStars(int ammount)
+    private void ShowStars(int amount)
     {
 
         starsController.EnableStars(true);
-        starsController.SetStars(ammount);
+        starsController.SetStars(amount);
     }
 
     private void StarsOff()
@@ -126,7 +126,7 @@ public class PlayerTrackInfo : MonoBehaviour
         }
 
         TimeSpan ts = TimeSpan.FromSeconds(time);
-        string timeInString = string.Format("{0:0}:{1:00}:{2:00}", Mathf.Floor((float)ts.TotalMinutes), Mathf.Floor((float)ts.Seconds), Mathf.Floor(ts.Milliseconds / 10f));
+        string timeInString = string.Format("{0:0}:{1:00}:{2:00}", Mathf.Floor((float)ts.TotalMinutes), Mathf.Floor(ts.Seconds), Mathf.Floor(ts.Milliseconds / 10f));
 
         return timeInString;
     }

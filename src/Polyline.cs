@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 [ExecuteInEditMode]
@@ -59,18 +58,18 @@ public class Polyline : MonoBehaviour
     public Quaternion GetSegmentRotationAtDistance(PolylineSegmentPosition segmentPosition, float addedDistance, float velocityValue)
 	{
         float distance = segmentPosition.distance + addedDistance;
-        Polyline x = this;
+        Polyline currentPolyline = this;
 
         if(distance > totalLength)
 		{
             distance -= totalLength;
-            x = nextPolyline;
+            currentPolyline = nextPolyline;
 		}
 
-        PolylineSegment segment = x.polylineSegments[0];
-		while (distance > segment.endDistance && segment.index < x.polylineSegments.Length - 1)
+        PolylineSegment segment = currentPolyline.polylineSegments[0];
+		while (distance > segment.endDistance && segment.index < currentPolyline.polylineSegments.Length - 1)
 		{
-			segment = x.GetNextSegment(segment);
+			segment = currentPolyline.GetNextSegment(segment);
 		}
 
 		float normalized = (distance - segment.startDistance) / segment.length;
@@ -131,7 +130,7 @@ public class Polyline : MonoBehaviour
                 {
                     count++;
                     Color color = Color.white;
-                    color *= (float)count / (float)maximum;
+                    color *= (float)count / maximum;
                     color.a = 1;
                     if (count == 1) color = Color.green;
                     if (count == 2) color = Color.red;
@@ -153,7 +152,7 @@ public class Polyline : MonoBehaviour
             UnityEngine.Random.InitState(12345);
             var lastLine = UnityEngine.Random.Range(0, colorsArray.Length);
 
-            for (int x = 0; x < divided.Count() - 1; x++)
+            for (int x = 0; x < divided.Count - 1; x++)
 			{
                 var r = UnityEngine.Random.Range(0, colorsArray.Length);
                 while(r == lastLine)
@@ -195,11 +194,11 @@ public class Polyline : MonoBehaviour
             var position = Vector3.Lerp(seg.startPosition, seg.endPosition, normalized);
             var rotation = Quaternion.Lerp(seg.startRotation, seg.endRotation, normalized);
 
-            pointsList.Add(new TemporaryPolyPoint(position, seg.flag, rotation, pointsList[pointsList.Count() - 1].startDistance + pieceDistance));
+            pointsList.Add(new TemporaryPolyPoint(position, seg.flag, rotation, pointsList[pointsList.Count - 1].startDistance + pieceDistance));
             distance += pieceDistance;
         }
 
-        pointsList.Add(new TemporaryPolyPoint(polylineSegments[polylineSegments.Count() - 1].endPosition, polylineSegments[polylineSegments.Count() - 1].flag, polylineSegments[polylineSegments.Count() - 1].endRotation, 0));
+        pointsList.Add(new TemporaryPolyPoint(polylineSegments[polylineSegments.Length - 1].endPosition, polylineSegments[polylineSegments.Length - 1].flag, polylineSegments[polylineSegments.Length - 1].endRotation, 0));
 
         if (divided.Count > 0)
         {
@@ -228,7 +227,7 @@ public class Polyline : MonoBehaviour
         RecreatePolylineSegments(pointsList, pieceDistance, Vector3.Distance(pointsList[pointsList.Count - 2].position, pointsList[pointsList.Count - 1].position));
     }
 
-    public void dividedSpline()
+    public void DivideSplineByPoints()
     {
         List<TemporaryPolyPoint> pointsList = new List<TemporaryPolyPoint>();
         for (int x = 0; x < polylineSegments.Length; x++)
@@ -242,12 +241,12 @@ public class Polyline : MonoBehaviour
         List<TemporaryPolyPoint> dividedList = new List<TemporaryPolyPoint>();
         dividedList.Add(new TemporaryPolyPoint(pointsList[0].position, pointsList[0].flag, pointsList[0].rotation, 0));
 
-        Vector3 lastParamater = pointsList[0].position;
+        Vector3 lastParameter = pointsList[0].position;
         Vector3 endParameter = pointsList[pointsList.Count - 1].position;
         int limit = 1;
         int maximumIteration = 0;
 
-        while (lastParamater != endParameter)
+        while (lastParameter != endParameter)
         {
             if (maximumIteration > 5000)
             {
@@ -257,19 +256,18 @@ public class Polyline : MonoBehaviour
 
             maximumIteration++;
 
-            float distanceToNext = Vector3.Distance(lastParamater, pointsList[limit].position);
+            float distanceToNext = Vector3.Distance(lastParameter, pointsList[limit].position);
 
             if (distanceToNext > restDistance)
             {
                 while (distanceToNext > restDistance)
                 {
-                    Vector3 way = pointsList[limit].position - lastParamater;
-                    Vector3 paramater = lastParamater + way.normalized * restDistance;
-                    lastParamater = paramater;
-                    var p = new TemporaryPolyPoint(lastParamater, pointsList[limit].flag, pointsList[limit].rotation, dividedList.Count * restDistance);
+                    Vector3 way = pointsList[limit].position - lastParameter;
+                    lastParameter += way.normalized * restDistance;
+                    var p = new TemporaryPolyPoint(lastParameter, pointsList[limit].flag, pointsList[limit].rotation, dividedList.Count * restDistance);
                     Debug.Log("First: " + p.startDistance + " " + maximumIteration);
                     dividedList.Add(p);
-                    distanceToNext = Vector3.Distance(lastParamater, pointsList[limit].position);
+                    distanceToNext = Vector3.Distance(lastParameter, pointsList[limit].position);
                 }
 
                 limit = Mathf.Min(limit + 1, pointsList.Count - 1);
@@ -280,17 +278,16 @@ public class Polyline : MonoBehaviour
                 if (limit == pointsList.Count - 1)
                 {
                     //Last part of the spline
-                    float remainedDistance = Vector3.Distance(lastParamater, endParameter);
-                    while (remainedDistance > restDistance)
+                    float remainingDistance = Vector3.Distance(lastParameter, endParameter);
+                    while (remainingDistance > restDistance)
                     {
-                        Vector3 way = endParameter - lastParamater;
-                        Vector3 paramater = lastParamater + way.normalized * restDistance;
-                        lastParamater = paramater;
-                        dividedList.Add(new TemporaryPolyPoint(lastParamater, pointsList[limit].flag, pointsList[limit].rotation, dividedList.Count * restDistance));
-                        remainedDistance = Vector3.Distance(lastParamater, pointsList[limit].position);
+                        Vector3 way = endParameter - lastParameter;
+                        lastParameter += way.normalized * restDistance;
+                        dividedList.Add(new TemporaryPolyPoint(lastParameter, pointsList[limit].flag, pointsList[limit].rotation, dividedList.Count * restDistance));
+                        remainingDistance = Vector3.Distance(lastParameter, pointsList[limit].position);
                     }
 
-                    lastParamater = endParameter;
+                    lastParameter = endParameter;
                     dividedList.Add(new TemporaryPolyPoint(endParameter, pointsList[limit].flag, pointsList[limit].rotation, totalLength));
                     Debug.Log("Completed: " + dividedList.Count);
                     break;
@@ -308,15 +305,14 @@ public class Polyline : MonoBehaviour
                 float normalized = limitedDistance / restDistanceFromPoint;
 
                 var parameter = Vector3.Lerp(pointsList[limit].position, pointsList[nextParameterIndex].position, normalized);
-                var direction = parameter - lastParamater;
+                var direction = parameter - lastParameter;
 
-                var lastParam = lastParamater + direction.normalized * restDistance;
                 var rotation = Quaternion.Lerp(pointsList[limit].rotation, pointsList[nextParameterIndex].rotation, normalized);
 
-                lastParamater = lastParam;
+                lastParameter += direction.normalized * restDistance;
                 limit = nextParameterIndex;
 
-                var polyPoint = new TemporaryPolyPoint(lastParamater, pointsList[limit].flag, rotation, dividedList.Count * restDistance);
+                var polyPoint = new TemporaryPolyPoint(lastParameter, pointsList[limit].flag, rotation, dividedList.Count * restDistance);
                 dividedList.Add(polyPoint);
                 Debug.Log("Second: " + polyPoint.startDistance + " " + maximumIteration);
             }
@@ -334,7 +330,7 @@ public class Polyline : MonoBehaviour
             divided = new List<GameObject>();
         }
 
-        int br = 0;
+        int tooLongCount = 0;
 
         var group = new GameObject("dividedGroup");
 
@@ -342,7 +338,7 @@ public class Polyline : MonoBehaviour
 		{
             if(x < dividedList.Count - 1 && Vector3.Distance(dividedList[x].position, dividedList[x + 1].position) > restDistance * 1.1f)
             {
-                br++;
+                tooLongCount++;
 			}
 
             GameObject clone = new GameObject(x < dividedList.Count - 1 ? Vector3.Distance(dividedList[x].position, dividedList[x + 1].position).ToString() : " ");
@@ -353,7 +349,7 @@ public class Polyline : MonoBehaviour
             divided.Add(clone);
         }
 
-        Debug.Log("Too long: " + br);
+        Debug.Log("Too long: " + tooLongCount);
 
         RecreatePolylineSegments(dividedList, restDistance, Vector3.Distance(dividedList[dividedList.Count - 2].position, dividedList[dividedList.Count - 1].position));
     }

@@ -52,27 +52,27 @@ public class PolylineBuilder : MonoBehaviour
 
     public void SortSegments()
     {
-        List<Segment> mylist = new List<Segment>(segments);
+        List<Segment> remainingSegments = new List<Segment>(segments);
         List<Segment> newOrderList = new List<Segment>();
 
         if (firstSegment == null) {
             firstSegment = segments[0];
         }
 
-        var ll = firstSegment;
-        mylist.Remove(firstSegment);
+        var nearest = firstSegment;
+        remainingSegments.Remove(firstSegment);
         newOrderList.Add(firstSegment);
 
-        ll = FindNearest(firstSegment.limitPoints[1], mylist);
-        mylist.Remove(ll);
-        newOrderList.Add(ll);
+        nearest = FindNearest(firstSegment.limitPoints[1], remainingSegments);
+        remainingSegments.Remove(nearest);
+        newOrderList.Add(nearest);
 
-        while (mylist.Count != 0)
+        while (remainingSegments.Count != 0)
         {
-            ll = FindNearest(ll, mylist);
-            mylist.Remove(ll);
+            nearest = FindNearest(nearest, remainingSegments);
+            remainingSegments.Remove(nearest);
 
-            newOrderList.Add(ll);
+            newOrderList.Add(nearest);
         }
 
         segments = newOrderList.ToArray();
@@ -142,7 +142,7 @@ public class PolylineBuilder : MonoBehaviour
         if (last.Distance(first.limitPoints[1]) < second.Distance(first.limitPoints[1]))
             first.ReverseSlots();
 
-        int num = first.slotsCount;
+        int slotsCount = first.slotsCount;
 
         for (int i = 1; i < segments.Length; i++)
         {
@@ -153,7 +153,7 @@ public class PolylineBuilder : MonoBehaviour
             int nearestIndex = target.NearestPointIndex(p);
 
             if (nearestIndex % 2 != 0) target.ReverseSlots();
-            if (nearestIndex / num >= 1) target.ChangeSlotOrder();
+            if (nearestIndex / slotsCount >= 1) target.ChangeSlotOrder();
         }
     }
 
@@ -161,8 +161,7 @@ public class PolylineBuilder : MonoBehaviour
     {
         Track track = Track.Create();
 
-        var ss = segments[0] as Segment;
-        int count = ss.slotsCount;
+        int count = segments[0].slotsCount;
 
         for (int i = 0; i < count; i++)
         {
@@ -342,9 +341,9 @@ public class PolylineBuilder : MonoBehaviour
     {
         enableGizmos = enable;
 
-        foreach (var x in segments)
+        foreach (var segment in segments)
         {
-            x.drawGizmos = enable;
+            segment.drawGizmos = enable;
         }
     }
 
@@ -354,9 +353,9 @@ public class PolylineBuilder : MonoBehaviour
 
         Renderer[] renderers = transform.GetComponentsInChildren<Renderer>();
 
-        foreach (var x in renderers)
+        foreach (var renderer in renderers)
         {
-            x.enabled = enable;
+            renderer.enabled = enable;
         }
     }
 
@@ -364,12 +363,12 @@ public class PolylineBuilder : MonoBehaviour
     {
         slotSegmentsEnabled = enable;
 
-        foreach (var x in segments)
+        foreach (var segment in segments)
         {
             if (enable)
-                x.EnableSlots();
+                segment.EnableSlots();
             else
-                x.DisableSlots();
+                segment.DisableSlots();
         }
     }
 }

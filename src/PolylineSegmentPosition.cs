@@ -31,7 +31,7 @@ public class PolylineSegmentPosition {
     /// <summary>
     /// Distance to end of the current segment
     /// </summary>
-    public float remaindedDistanceToEnd {
+    public float remainingDistanceToEnd {
         get { return segmentLength * (1 - positionOnSegment); }
     }
 

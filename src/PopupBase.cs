@@ -42,7 +42,7 @@ public class PopupBase : MonoBehaviour
     {
         myCG.DOFade(0, .45f).Play();
 
-        (firstBox.DOScale(0, .45f).Play()).OnComplete(() =>
+        firstBox.DOScale(0, .45f).Play().OnComplete(() =>
         {
             if (OnPopupClose != null)
             {

@@ -16,7 +16,7 @@ public class PopupController : MonoBehaviour
 
     #endregion
 
-    #region INTERSTITIONAL
+    #region INTERSTITIAL
 
     private InterstitialAd interAd;
     private Action OnAdComplete;
@@ -86,7 +86,7 @@ public class PopupController : MonoBehaviour
         {
             OnCompleteAction = OnCompletion;
 
-            ShowInterstitialAD(OnCompleteAction);
+            ShowInterstitialAd(OnCompleteAction);
             adsCounter = 0;
         }
         else
@@ -149,9 +149,7 @@ public class PopupController : MonoBehaviour
         }
         Instance = this;
 
-        string appId = string.Empty;
-
-        appId = "YOUR_ADMOB_APP_ID";
+        string appId = "YOUR_ADMOB_APP_ID";
 
         // Initialize the Google Mobile Ads SDK.
         MobileAds.Initialize(appId);
@@ -159,9 +157,7 @@ public class PopupController : MonoBehaviour
 
     private void RequestAndLoadBanner()
     {
-        string adUnitId = string.Empty;
-
-        adUnitId = "YOUR_ADMOB_BANNER_UNIT_ID";
+        string adUnitId = "YOUR_ADMOB_BANNER_UNIT_ID";
 
         banner = new BannerView(adUnitId, AdSize.SmartBanner, AdPosition.Bottom);
 
@@ -232,8 +228,7 @@ public class PopupController : MonoBehaviour
 
     public void PrepareInterstitial()
     {
-        string adUnitId = string.Empty;
-        adUnitId = "YOUR_ADMOB_INTERSTITIAL_UNIT_ID";
+        string adUnitId = "YOUR_ADMOB_INTERSTITIAL_UNIT_ID";
 
         interAd = new InterstitialAd(adUnitId);
 
@@ -259,7 +254,7 @@ public class PopupController : MonoBehaviour
 
 
 
-    public void ShowInterstitialAD(Action onCompleteAction)
+    public void ShowInterstitialAd(Action onCompleteAction)
     {
         Debug.Log("Show ad requested");
         OnAdComplete = onCompleteAction;

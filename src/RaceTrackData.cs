@@ -38,11 +38,11 @@ public class RaceTrackData : ScriptableObject
 
 
     /// <summary>
-    /// Returns the amount of starts earned according to a time.
+    /// Returns the amount of stars earned according to a time.
     /// Ex: Time = 1ms on a 3 star track winning time would return 3 stars.
     /// </summary>
     /// <param name="time">The time to check.</param>
-    public int GetTrackStarAmmountFromTime(float time)
+    public int GetTrackStarAmountFromTime(float time)
     {
         int answer = 0;
         for (int i = 0; i < trackTimes.Length; i++)

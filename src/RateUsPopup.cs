@@ -36,7 +36,7 @@ public class RateUsPopup : PopupBase
 
         myCG.DOFade(1, .45f).Play();
 
-        (firstBox.DOScale(1, .45f).Play()).OnComplete(() =>
+        firstBox.DOScale(1, .45f).Play().OnComplete(() =>
         {
             myCG.interactable = true;
         });
@@ -47,7 +47,7 @@ public class RateUsPopup : PopupBase
         myCG.interactable = false;
         myCG.blocksRaycasts = false;
 
-        (secondBox.DOScale(0, .45f).Play()).OnComplete(() =>
+        secondBox.DOScale(0, .45f).Play().OnComplete(() =>
         {
             base.HidePopup();
         });
@@ -65,7 +65,7 @@ public class RateUsPopup : PopupBase
         Application.OpenURL(storeUrl);
         PlayerSavedData.SetGameRated(true);
 
-        (firstBox.DOScale(0, .45f).Play()).OnComplete(() =>
+        firstBox.DOScale(0, .45f).Play().OnComplete(() =>
         {
             secondBox.DOScale(1, .45f).Play();
         });

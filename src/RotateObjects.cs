@@ -19,7 +19,7 @@ public class RotateObjects : MonoBehaviour
         }
     }
     [ContextMenu("Rotate")]
-    public void Rotatetargets()
+    public void RotateTargets()
     {
         foreach (var item in targets)
         {

@@ -172,14 +172,14 @@ public class Segment : MonoBehaviour
     {
 
         int index = 0;
-        float nma = float.PositiveInfinity;
+        float nearestDistance = float.PositiveInfinity;
         for (int i = 0; i < limitPoints.Length; i++)
         {
             var d = Vector3.Distance(point, limitPoints[i]);
-            if (nma > d)
+            if (nearestDistance > d)
             {
                 index = i;
-                nma = d;
+                nearestDistance = d;
             }
         }
         return index;

@@ -56,7 +56,7 @@ public class UICoins : UIValueBase
     public void AddCoins()
     {
 
-        int coinsToLive = PlayerSavedData.AddCoins(30);
+        int newCoinAmount = PlayerSavedData.AddCoins(30);
 
         if (currentTween != null)
         {
@@ -64,7 +64,7 @@ public class UICoins : UIValueBase
             currentTween.Kill();
         }
 
-        currentTween = DOTween.To(() => currentCoins, x => currentCoins = x, coinsToLive, 3f).OnUpdate(() => targetText.text = currentCoins.ToString()).Play();
+        currentTween = DOTween.To(() => currentCoins, x => currentCoins = x, newCoinAmount, 3f).OnUpdate(() => targetText.text = currentCoins.ToString()).Play();
     }
 }
 
@@ -126,10 +126,10 @@ public abstract class UIValueBase : MonoBehaviour
     public UnityEngine.UI.Image targetImage;
     public TMPro.TextMeshProUGUI targetText;
 
-    public virtual void ChangeValue(int ammount)
+    public virtual void ChangeValue(int amount)
     {
 
-        targetText.text = ammount.ToString();
+        targetText.text = amount.ToString();
     }
 
     public abstract void Animate();

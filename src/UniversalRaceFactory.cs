@@ -10,10 +10,10 @@ public class UniversalRaceFactory : RaceFactory
 
     public override Game CreateGame(Track track)
     {
-        int value = Random.Range(0, 2); // pick a random roadway
+        int lane = Random.Range(0, 2); // pick a random roadway
 
-        HumanPlayer humanPlayer = new HumanPlayer( AppController.Instance.currentCar, track[value]);
-        AiPlayer aiPlayer = new AiPlayer(AppController.Instance.currentCar, track[ 1 - value]);
+        HumanPlayer humanPlayer = new HumanPlayer( AppController.Instance.currentCar, track[lane]);
+        AiPlayer aiPlayer = new AiPlayer(AppController.Instance.currentCar, track[1 - lane]);
 
         switch (gameData.gameType)
         {

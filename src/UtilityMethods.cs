@@ -4,7 +4,6 @@ public class UtilityMethods : MonoBehaviour
 {
     public static Object[] Find(System.Type type)
     {
-        Object[] objects = Resources.FindObjectsOfTypeAll(type);
-        return objects;
+        return Resources.FindObjectsOfTypeAll(type);
     }
 }

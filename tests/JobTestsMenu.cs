@@ -218,6 +218,6 @@ public class JobTestsMenu
         Assert.True(save.IsCarLocked(1));
 
         Assert.Equal(("Rocket", "Rookie", GameType.CHASE), (AppController.GetCarData(2).carName, AppController.GetCurrentCarData().carName, AppController.GetGameFromContainer(GameType.CHASE).gameType));
-        Assert.Equal(2, AppController.Instance.trackContainer.GetTrackDataFromID(0).GetTrackStarAmmountFromTime(14f));
+        Assert.Equal(2, AppController.Instance.trackContainer.GetTrackDataFromID(0).GetTrackStarAmountFromTime(14f));
     }
 }

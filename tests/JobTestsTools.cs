@@ -75,7 +75,7 @@ public class JobTestsTools
         // the other resampling: a long last piece, and last points closer together than a piece
         foreach (Polyline piece in new[] { Line(Vector3.zero, Vector3.forward, Vector3.forward * 2, Vector3.forward * 12), Line(Vector3.zero, Vector3.forward * 10, Vector3.forward * 10.1f, Vector3.forward * 10.2f) })
         {
-            Output(piece.dividedSpline);
+            Output(piece.DivideSplineByPoints);
             Near(piece.polylineSegments[^1].endPosition, piece.newPolylineSegmentsList[^1].endPosition);
         }
 
@@ -124,7 +124,7 @@ public class JobTestsTools
         rotator.targets = new[] { item };
         rotator.rotate = Vector3.up;
         rotator.angle = 30;
-        rotator.Rotatetargets();
+        rotator.RotateTargets();
         Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(90, 0, 0) * Quaternion.AngleAxis(30, Vector3.up), item.rotation), 2);
     }
 

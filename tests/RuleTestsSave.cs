@@ -11,7 +11,7 @@ public class RuleTestsSave
     {
         RaceTrackData track = ScriptableObject.CreateInstance<RaceTrackData>();
         track.trackTimes = new[] { 30f, 22f, 16f };
-        Assert.Equal(new[] { 3, 2, 2, 1, 0 }, System.Array.ConvertAll(new[] { 15.9f, 16f, 21.9f, 29.9f, 30f }, track.GetTrackStarAmmountFromTime));
+        Assert.Equal(new[] { 3, 2, 2, 1, 0 }, System.Array.ConvertAll(new[] { 15.9f, 16f, 21.9f, 29.9f, 30f }, track.GetTrackStarAmountFromTime));
 
         TrackScoreData score = new TrackScoreData();
         Assert.Equal(new[] { true, false, false, true }, System.Array.ConvertAll(new[] { 20f, 20f, 25f, 19f }, score.CheckForArcadeRecord));
